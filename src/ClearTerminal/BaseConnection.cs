@@ -75,7 +75,15 @@ namespace ClearTerminal
             writeThread.Name = "Connection_Writer_Thread";
             writeThread.Start();
             
-            DriverOpen();
+            try
+                { DriverOpen(); }
+            catch
+                {
+                // A failed open stops the writer thread again, or it would keep the program alive.
+                AbortWriterThread.Set();
+                writeThread.Join();
+                throw;
+                }
             connected = true;
             }
 
@@ -608,6 +616,29 @@ namespace ClearTerminal
             {
             // Implementations should return a short driver identifier, not a full connection name.
             get;
+            }
+
+        /// <summary>
+        /// A panel of connection-specific controls, or null when the connection has none.
+        /// </summary>
+        public virtual System.Windows.Forms.UserControl ControlPanel
+            {
+            get { return null; }
+            }
+
+        /// <summary>
+        /// The menu text for the connection's options dialog, or null when it has none.
+        /// </summary>
+        public virtual string GetConnectionOptionsDescription()
+            {
+            return null;
+            }
+
+        /// <summary>
+        /// Shows the connection's options dialog, if it has one.
+        /// </summary>
+        public virtual void SetConnectionOptions()
+            {
             }
 
         /// <summary>

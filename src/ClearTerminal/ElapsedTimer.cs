@@ -71,7 +71,9 @@ namespace ClearTerminal
         private long GetFrequency() 
         {
             long i = 0;
-            if( QueryPerformanceFrequency( ref i ) == 0 ) {
+            // Without kernel32 (Mono on Linux) the call throws, i stays 0 and the fallback is used.
+            try { QueryPerformanceFrequency( ref i ); } catch (Exception) { }
+            if( i == 0 ) {
                 // Hardware is not supported, so stick with Environment.TickCount instead
  			   useCompatibleTimer = true;
                return 1000;        // ms for Environment.TickCount

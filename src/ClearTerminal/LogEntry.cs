@@ -11,7 +11,7 @@ namespace ClearTerminal {
 	// LogEntry is a storage location for one message recorded in the system log,
 	// together with the module that logged it, its severity and its time.
 	//
-	internal class LogEntry {
+	public class LogEntry {
 	
 		public string moduleName;
 		public string message;

@@ -12,7 +12,7 @@ namespace ClearTerminal {
 	//
 	// This singleton holds all logging entries for all modules in a single big circular array.
 	//
-	internal class Logger {
+	public class Logger {
 
 		protected const int maxLogEntries = 5000;
 		
@@ -127,7 +127,7 @@ namespace ClearTerminal {
 		// Enumerator, giving users the option to retrieve all entries in sequence
 		// from oldest to newest or vice versa.
 		//
-		internal enum LogIteratorType {
+		public enum LogIteratorType {
 			NewestFirst,
 			OldestFirst
 		}

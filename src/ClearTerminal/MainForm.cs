@@ -669,7 +669,7 @@ namespace ClearTerminal
         /// Updates all the controls on the screen (at least, after they've been disabled) to reflect the current state of the application.
         /// This also updates the status bar with anything useful and may show/hide status bar items.
         /// </summary>
-        protected void UpdateScreen()
+        internal void UpdateScreen()
         {
             Font oldFont;
 
@@ -1207,6 +1207,22 @@ namespace ClearTerminal
 
 
         /// <summary>
+        /// The current connection, or null.
+        /// </summary>
+        public BaseConnection Connection
+        {
+            get { return connection; }
+        }
+
+        /// <summary>
+        /// The terminal control that shows the data.
+        /// </summary>
+        public TerminalControl Terminal
+        {
+            get { return term; }
+        }
+
+        /// <summary>
         /// Indicates whether we are connected or not.
         /// </summary>
         public bool Connected
@@ -1288,6 +1304,18 @@ namespace ClearTerminal
 
             // Create a one-byte array, send the character to it.
             byte[] myData = { (byte)e.KeyChar };
+            txBytes(myData);
+        }
+
+        /// <summary>
+        /// Sends bytes to the host the way a typed key is sent.
+        /// </summary>
+        public void txBytes(byte[] myData)
+        {
+            if (Connected == false)
+            {
+                return;
+            }
 
             // Remember that we are expecting to see this echoed back...
             unechoedQueue.AddData(myData);
@@ -1297,6 +1325,14 @@ namespace ClearTerminal
                 myErrorList.AddError("TX-buffer full. Character ignored.");
                 UpdateScreen();
             }
+        }
+
+        /// <summary>
+        /// Stops tracking a modeless window that this form owns.
+        /// </summary>
+        public void UnregisterModelessForm(Form form)
+        {
+            RemoveOwnedForm(form);
         }
 
         private void StatusLabel_Click(object sender, EventArgs e)

@@ -8,7 +8,9 @@ namespace ClearTerminal
 	/// </summary>
 	internal class PelnotixSerialConnection : BaseConnection
 	{
-		private SerialPort port = new SerialPort();
+		internal SerialPort port = new SerialPort();
+		// Length of a break signal in milliseconds, edited by SerialConnectionOptions.
+		internal int breakLength = 100;
 
 		/// <summary>
 		/// Restores the settings written by SaveSettingsToStorage, so the key names must match

@@ -176,9 +176,8 @@ namespace ClearTerminal
                         return false;
                    
                     // GetValueKind throws when the value name is not present. That exception is
-                    // what turns into the false result below.
-                    key.GetValueKind (keyName);
-                    return true;
+                    // what turns into the false result below. Mono answers Unknown instead.
+                    return key.GetValueKind (keyName) != RegistryValueKind.Unknown;
                     }
                 }
             catch

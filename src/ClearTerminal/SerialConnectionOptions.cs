@@ -10,9 +10,9 @@ namespace ClearTerminal
     /// Dialog that edits the port settings and break length of one SerialConnection; changes reach
     /// the connection only through Apply.
     /// </summary>
-    public class SerialConnectionOptions : Form
+    internal class SerialConnectionOptions : Form
     {
-        private SerialConnection connection;
+        private PelnotixSerialConnection connection;
         private IContainer components;
         private Label label6;
         private ComboBox FlowControlComboBox;
@@ -33,7 +33,7 @@ namespace ClearTerminal
         /// The connection is stored before anything else because the Load handler reads
         /// connection.port, so it must not be null.
         /// </summary>
-        public SerialConnectionOptions(SerialConnection connection)
+        public SerialConnectionOptions(PelnotixSerialConnection connection)
         {
             this.connection = connection;
 

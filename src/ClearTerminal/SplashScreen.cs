@@ -24,13 +24,13 @@ namespace ClearTerminal
 			int count = 0;
 			foreach (string str in defaultAds)
 			{
-				Program.CCXReg.SetKeyValue("SplashScreen_" + count.ToString(), defaultAds[count]);
+				Program.GARBEREXReg.SetKeyValue("SplashScreen_" + count.ToString(), defaultAds[count]);
 				count++;
 			}
 
 			// The empty value after the last advert ends the list, because LoadAds stops at the
 			// first empty string.
-			Program.CCXReg.SetKeyValue("SplashScreen_" + count.ToString(), "");
+			Program.GARBEREXReg.SetKeyValue("SplashScreen_" + count.ToString(), "");
 		}
 
 		protected static void LoadAds()
@@ -40,12 +40,12 @@ namespace ClearTerminal
 			{
 				// Defaults are written only when no first entry exists, so stored adverts are
 				// never overwritten.
-				if (!Program.CCXReg.KeyExists("SplashScreen_0"))
+				if (!Program.GARBEREXReg.KeyExists("SplashScreen_0"))
 					WriteDefaultAds();
 				string curLine;
 				// Keys are read in order from SplashScreen_0 until a value is empty, so a gap in
 				// the numbering ends the list there.
-				while ((curLine = Program.CCXReg.ReadString("SplashScreen_" + count.ToString())) != "")
+				while ((curLine = Program.GARBEREXReg.ReadString("SplashScreen_" + count.ToString())) != "")
 				{
 					string[] adline = curLine.Split(new char[] { '|' });
 					// Any '|' inside the message adds fields, and only field 3 is kept, so text

@@ -68,8 +68,9 @@ namespace ClearTerminal
 		public TerminalControl()
 		{
 			formatFlags = TextFormatFlags.NoPrefix | TextFormatFlags.NoClipping | TextFormatFlags.NoPadding;
-			Font = new Font(FontFamily.GenericMonospace, 12, FontStyle.Regular, GraphicsUnit.Point);
+			// The palette comes first: setting Font can create the handle, which reads ForeColor.
 			CreateANSIColorPalette();
+			Font = new Font(FontFamily.GenericMonospace, 12, FontStyle.Regular, GraphicsUnit.Point);
 			CreateCharMap();
 			SelectionStyle = new Style(Color.White, Color.DodgerBlue);
 			numLines = 1;
@@ -1261,7 +1262,9 @@ namespace ClearTerminal
 						{
 
 							p.X = fontWidth * charCounter + AutoScrollPosition.X;
-							// DrawText also fills the background color.
+							// DrawText also fills the background color on Windows; Mono does not, so
+							// the cells are filled first.
+							g.FillRectangle(stylePallete[lineStyles[charsToDrawIndex]].BackBrush, p.X, p.Y, fontWidth * lineChars[charsToDrawIndex].Length, fontHeight);
 							TextRenderer.DrawText(g, lineChars[charsToDrawIndex], Font,
 									p, stylePallete[lineStyles[charsToDrawIndex]].ForeColor,
 									stylePallete[lineStyles[charsToDrawIndex]].BackColor,
@@ -1314,6 +1317,10 @@ namespace ClearTerminal
 			
 			if (Focused)
 			{
+				using (Brush b = new SolidBrush(cursorBackColor))
+				{
+					g.FillRectangle(b, x, y, fontWidth, fontHeight);
+				}
 				TextRenderer.DrawText(g, c.ToString(), Font, new Point(x, y), cursorForeColor, cursorBackColor,
 							formatFlags);
 				return;
@@ -1499,8 +1506,9 @@ namespace ClearTerminal
 		protected override void OnSizeChanged(EventArgs e)
 		{
 			// A zero-size client (for example while minimized) is ignored so that rows and columns
-			// do not drop to 0.
-			if (ClientSize.Width == 0 && ClientSize.Height == 0)
+			// do not drop to 0. So is a resize before the font has been measured (Mono resizes the
+			// control while the first Font assignment creates its handle).
+			if ((ClientSize.Width == 0 && ClientSize.Height == 0) || fontWidth == 0)
 			{
 				return;
 			}
