@@ -95,7 +95,7 @@ namespace ClearTerminal
 			// A successful transfer shows fixed text, because its last error description no longer
 			// applies.
 			if (myTransfer.Status == BaseTransfer.TransferStatusEnum.CompletedOK)
-				LastErrorTextBox.Text = "Completed successfully";
+				LastErrorTextBox.Text = "Success!";
 			else
 				LastErrorTextBox.Text = myTransfer.LastErrorDescription;
 
