@@ -1798,9 +1798,9 @@ namespace ClearTerminal
                 // so it matches what we actually are supposed to save...
                 while (CommandBox.Items.Count > maxCommandHistoryCount)
                 {
-                    // Items are removed from the end of the list until the count matches the
-                    // limit.
-                    CommandBox.Items.RemoveAt(CommandBox.Items.Count - 1);
+                    // The oldest items, at the start of the list, are removed until the count
+                    // matches the limit, as AddCommandToHistory does.
+                    CommandBox.Items.RemoveAt(0);
                 }
             }
         }
