@@ -240,15 +240,23 @@ namespace ClearTerminal.Tests
         }
 
         /// <summary>
-        /// Closes the main window without the exit questions or a settings write.
+        /// Stops waiting for the dialogs that OnDialog and the Answer methods wait for.
         /// </summary>
-        public static void Stop(MainForm form)
+        public static void CancelDialogs()
         {
             foreach (System.Windows.Forms.Timer t in waiting)
             {
                 t.Stop();
             }
             waiting.Clear();
+        }
+
+        /// <summary>
+        /// Closes the main window without the exit questions or a settings write.
+        /// </summary>
+        public static void Stop(MainForm form)
+        {
+            CancelDialogs();
             if (form.Connected)
             {
                 form.Connection.Disconnect();
