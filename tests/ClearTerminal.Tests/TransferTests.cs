@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -111,16 +110,7 @@ namespace ClearTerminal.Tests
                 Assert.Equal(new[] { "Success via raw binary transfer", "Success!", "none", "101" },
                     SendFile(app.Main, "RawRadio", false, () => inhibited = app.Main.Connection.InhibitAsyncRX));
                 Assert.False(inhibited, "screen updates go on without the box");
-                byte[] buf = new byte[3000];
-                int n = 0;
-                using (FileStream device = new FileStream(pty.B, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1))
-                {
-                    Thread reader = new Thread(() => { int r; while (n < buf.Length && (r = device.Read(buf, n, buf.Length - n)) > 0) n += r; });
-                    reader.IsBackground = true;
-                    reader.Start();
-                    Ui.WaitFor(() => !reader.IsAlive, 5000);
-                }
-                Assert.Equal(data, buf.Take(n));
+                Assert.Equal(data, pty.ReadBytes(3000));
             }
         }
 

@@ -331,6 +331,12 @@ namespace ClearTerminal.Tests
         /// </summary>
         public string Read(int count, int ms = 5000)
         {
+            byte[] got = ReadBytes(count, ms);
+            return System.Text.Encoding.ASCII.GetString(got, 0, got.Length);
+        }
+
+        public byte[] ReadBytes(int count, int ms = 5000)
+        {
             byte[] buf = new byte[count];
             int got = 0;
             FileStream d = Device(FileAccess.Read);
@@ -350,7 +356,8 @@ namespace ClearTerminal.Tests
             reader.IsBackground = true;
             reader.Start();
             Ui.WaitFor(() => !reader.IsAlive, ms);
-            return System.Text.Encoding.ASCII.GetString(buf, 0, got);
+            Array.Resize(ref buf, got);
+            return buf;
         }
 
         public void Kill()
