@@ -30,10 +30,6 @@ namespace ClearTerminal
         /// <param name="filename">path of the settings file</param>
         public XMLSettings(string filename)
         {
-            if (filename == null)
-            {
-                throw new ArgumentNullException("filename");
-            }
             fileName = filename;
             InitializeNew();
         }
@@ -67,8 +63,6 @@ namespace ClearTerminal
             // CheckCharacters is off so control characters saved as character references load back.
             XmlReaderSettings readerSettings = new XmlReaderSettings();
             readerSettings.CheckCharacters = false;
-            readerSettings.DtdProcessing = DtdProcessing.Prohibit;
-            readerSettings.XmlResolver = null;
             string notSettings = String.Format("'{0}' is not a ClearTerminal settings file.", fileName);
             using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             using (XmlReader reader = XmlReader.Create(stream, readerSettings))
