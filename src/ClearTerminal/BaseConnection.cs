@@ -209,8 +209,9 @@ namespace ClearTerminal
             syncTXinProgress = true;
 
             // Index 0 is the abort handle, so WaitAny returning 0 means an abort. The order must
-            // stay abort first.
-            WaitHandle[] waitHandles = { abort, TXQueueEmpty };
+            // stay abort first. Index 2 is set when the connection closes: with no writer thread
+            // left, the queue would never empty.
+            WaitHandle[] waitHandles = { abort, TXQueueEmpty, AbortWriterThread };
             int numBytesToWrite = count;
 
             int NumBytesAtEnd; // This variable represents the number of bytes that can fit from the start of the data buffer
@@ -254,12 +255,13 @@ namespace ClearTerminal
                         numBytesToWrite -= count2;
                         }
                    
-                    // Block until the tx buffer is [temporarily] empty or we get an abort request.
-                    if (WaitHandle.WaitAny(waitHandles) == 0)
+                    // Block until the tx buffer is [temporarily] empty or we get an abort request or
+                    // the connection closes.
+                    if (WaitHandle.WaitAny(waitHandles) != 1)
                         {
                         Logger.sysLog.LogInfo("Synchronous write cancelled while waiting for the TX buffer to be emptied.");
-                        // On abort, bytes already queued stay in the ring and are still sent by
-                        // the writer thread. Only the unqueued remainder is dropped.
+                        // On the caller's abort, bytes already queued stay in the ring and are
+                        // still sent by the writer thread. Only the unqueued remainder is dropped.
                         return false;
                         }
                     }

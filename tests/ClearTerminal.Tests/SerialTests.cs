@@ -212,6 +212,27 @@ namespace ClearTerminal.Tests
         }
 
         [Fact]
+        public void ASynchronousWriteEndsWhenTheFarEndGoesAwayWithDataStillQueued()
+        {
+            using (App app = Ui.Fresh())
+            using (PtyPair pty = new PtyPair("gone"))
+            {
+                Connect(app.Main, pty.A);
+                BaseConnection connection = app.Main.Connection;
+                bool? sent = null;
+                // More than the transmit ring holds; nobody reads, so the device end fills up.
+                System.Threading.Thread writer = new System.Threading.Thread(() =>
+                    sent = connection.WriteDataSync(new byte[1 << 20], new System.Threading.ManualResetEvent(false)));
+                writer.IsBackground = true;
+                writer.Start();
+                Ui.Pump(500);
+                pty.Kill();
+                Assert.True(Ui.WaitFor(() => sent != null), "the write still waits");
+                Assert.False(sent.Value);
+            }
+        }
+
+        [Fact]
         public void APortThatDoesNotExistShowsAnErrorAndNoConnection()
         {
             using (App app = Ui.Fresh())
