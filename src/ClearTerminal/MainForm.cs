@@ -465,10 +465,11 @@ namespace ClearTerminal
                         // ConfirmAndCloseConnection has closed the old one or found it already
                         // closed. If the user declines, the new object is dropped.
                         connection = newConnection;
-                        // Handlers are attached only after Connect returns. If Connect throws, the
-                        // catch below reports it and SetupANewConnection is not reached.
-                        connection.Connect();
+                        // Handlers are attached before Connect, so a connection that fails to
+                        // open here still shows its data when it is opened later.
                         SetupANewConnection();
+                        connection.Connect();
+                        UpdateScreen();
                     }
                 }
                 catch (Exception e)
@@ -541,6 +542,7 @@ namespace ClearTerminal
             Logger.sysLog.LogInfo("Displaying the About box.");
             AboutBox dlg = new AboutBox();
             dlg.ShowDialog();           // this is a modal dialog and must be done before anything else happens...
+            dlg.Dispose();
         }
 
         private void On_File_Exit(object sender, EventArgs e)

@@ -128,6 +128,39 @@ namespace ClearTerminal.Tests
         }
 
         [Fact]
+        public void AStoredPortThatFailsToOpenOnLoadShowsItsDataWhenOpenedLater()
+        {
+            string file = "/tmp/ct_set_late.cts";
+            using (App app = Ui.Fresh())
+            {
+                MainForm main = app.Main;
+                using (PtyPair pty = new PtyPair("late"))
+                {
+                    SerialTests.Connect(main, pty.A);
+                    Save(main, file, "Connection");
+                    Ui.OnDialog<ConfirmationForm>(f => Ui.Find<Button>(f, "YesButton").PerformClick());
+                    Ui.Click(main, "openCloseToolStripMenuItem");
+                }
+                // The port is gone: the load says so, and the failed open leaves no writer thread.
+                string error = null;
+                Ui.OnDialog<ErrorForm>(f => { error = Ui.AllText(f); f.Close(); });
+                Ui.AnswerFileDialog(file);
+                Ui.Click(main, "loadSettingsToolStripMenuItem");
+                Assert.Contains("Unable to open the new connection.", error);
+                Assert.False(main.Connected);
+                Assert.False(((System.Threading.Thread)Ui.Field(main.Connection, "writeThread")).IsAlive);
+
+                using (PtyPair pty = new PtyPair("late"))
+                {
+                    Ui.Click(main, "openCloseToolStripMenuItem");
+                    Assert.True(main.Connected);
+                    pty.Write("late data\r\n");
+                    Assert.True(SerialTests.Shows(main, "late data"));
+                }
+            }
+        }
+
+        [Fact]
         public void SavingOnlyTheColoursWritesNoConnectionTypeNorAnyOtherGroup()
         {
             using (App app = Ui.Fresh())
