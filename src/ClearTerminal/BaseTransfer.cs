@@ -73,9 +73,10 @@ namespace ClearTerminal
             // below to return.
             abortEvent.Set();
             Logger.sysLog.LogInfo ("Waiting for transfer to terminate.");
-            // This blocks the caller until the transfer thread ends. It assumes BeginTransfer has
-            // already created the thread.
-            transferThread.Join();
+            // This blocks the caller until the transfer thread ends, if BeginTransfer has created
+            // it.
+            if (transferThread != null)
+                transferThread.Join();
             Logger.sysLog.LogInfo ("Transfer aborted for " + this.ToString());
             InvokeStatusChanged ();
             }
@@ -168,8 +169,8 @@ namespace ClearTerminal
                 {
                 // The product is computed as a long so it cannot overflow int. Example: 30,000,000
                 // bytes transferred times 100 is beyond int range, and the long result gives 100.
-                // The value is then clamped to 0-100.
-                int percentage = (int) (100L * TransferredSoFar / TotalSize);
+                // The value is then clamped to 0-100. Nothing to send counts as all of it sent.
+                int percentage = (TotalSize == 0) ? 100 : (int) (100L * TransferredSoFar / TotalSize);
                 if (percentage < 0) percentage = 0;
                 if (percentage > 100) percentage = 100;
                 return percentage;

@@ -97,6 +97,22 @@ namespace ClearTerminal.Tests
         }
 
         [Fact]
+        public void AnEmptyFileByXModemEndsWithAnEmptyFileAtRx()
+        {
+            File.WriteAllBytes(Source, new byte[0]);
+            string got = "/tmp/ct_xmempty.bin";
+            File.Delete(got);
+            using (App app = Ui.Fresh())
+            using (PtyPair pty = new PtyPair("xmempty", "\"SYSTEM:cd /tmp && exec rx -q --delay-startup 3 -c ct_xmempty.bin 2>/dev/null\""))
+            {
+                SerialTests.Connect(app.Main, pty.A);
+                Assert.Equal(new[] { "Success via XMODEM transfer", "Success!" }, SendFile(app.Main, "XModemRadio").Take(2));
+                Assert.True(Ui.WaitFor(() => File.Exists(got), 5000));
+                Assert.Empty(File.ReadAllBytes(got));
+            }
+        }
+
+        [Fact]
         public void SendFileRawArrivesByteForByteOnTheDevice()
         {
             byte[] data = Data(3000);
