@@ -395,6 +395,8 @@ namespace ClearTerminal
 					// Iterate through the log entries in order
 					foreach (LogEntry entry in Logger.LogEntries( Logger.LogIteratorType.OldestFirst ))
 					{
+						// A write error has closed the file; the rest is not written.
+						if (!savingLogToFile) break;
 						WriteEntryToFile( entry );
 					}
 				}

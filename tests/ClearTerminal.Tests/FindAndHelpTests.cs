@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -99,6 +100,41 @@ namespace ClearTerminal.Tests
                 Ui.AnswerMessageBoxes("Yes");
                 log.Close();
                 Assert.True(log.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void AWriteErrorWhileSavingTheLogClosesTheFileWithAMessage()
+        {
+            using (App app = Ui.Fresh())
+            {
+                Ui.Click(app.Main, "systemLogToolStripMenuItem");
+                SystemLogForm log = Ui.FindOpen<SystemLogForm>();
+                Button save = Ui.Find<Button>(log, "saveLogButton");
+                string text = save.Text;
+                var errors = new System.Collections.Generic.List<string>();
+                Action answer = null;
+                answer = () => Ui.OnDialog(f => f is ErrorForm && f.DialogResult == DialogResult.None, f => { errors.Add(Ui.AllText(f)); answer(); f.Close(); });
+                answer();
+                Ui.AnswerMessageBoxes("OK");
+                // The chosen file becomes /dev/full once the dialog has taken it: every write fails
+                // (no space left on the device).
+                string file = Path.Combine(Path.GetTempPath(), "ct_full.txt");
+                File.Delete(file);
+                File.WriteAllText(file, "");
+                Ui.OnDialog(f => f.GetType().Name == "DialogForm", f =>
+                {
+                    object dialog = Ui.Field(f, "owner");
+                    ((ComboBox)Ui.Field(dialog, "fileNameComboBox")).Text = file;
+                    ((Button)Ui.Field(dialog, "openSaveButton")).PerformClick();
+                    File.Delete(file);
+                    Process.Start("ln", "-s /dev/full " + file).WaitForExit();
+                });
+                save.PerformClick();
+                Assert.Contains("Error while writing log file. File will be closed.", errors[0]);
+                Assert.Equal(text, save.Text);
+                log.Close();
+                File.Delete(file);
             }
         }
 
