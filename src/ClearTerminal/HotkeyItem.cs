@@ -146,9 +146,9 @@ namespace ClearTerminal
             }
         }
 
-        public HotKey CreateCopy()
+        public HotKeyItem CreateCopy()
         {
-            return (HotKey)this.MemberwiseClone();
+            return (HotKeyItem)this.MemberwiseClone();
         }
     }
 }

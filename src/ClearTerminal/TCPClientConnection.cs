@@ -40,7 +40,7 @@ namespace ClearTerminal
             else SSL = (tmp != 0);
 
             tmp = storage.ReadInt("TCPClient_SSL_ValidateServer", out bad);
-            if (bad) validateServerCert = false;
+            if (bad) validateServerCert = true;
             else validateServerCert = (tmp != 0);
 
             serverCertName = storage.ReadString("TCPCLlient_SSL_ServerName");

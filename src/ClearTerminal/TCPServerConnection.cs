@@ -59,8 +59,8 @@ namespace ClearTerminal
             if (port < 0 || port > 0xFFFF)
                 throw new Exception ("Invalid port.");
                     certFileName = storage.ReadString ("TCP_Server_Certificate");
-                    // A null certificate name means plain TCP, and no password is read.
-                    if (certFileName != null)
+                    // A null or empty certificate name means plain TCP, and no password is read.
+                    if (!string.IsNullOrEmpty (certFileName))
                     {
                         certPassWord = storage.ReadString ("TCP_Server_Password");
                         LoadCertificate ();

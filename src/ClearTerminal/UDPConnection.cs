@@ -255,8 +255,13 @@ namespace ClearTerminal
 			udpClient = new UdpClient(localEndpoint);
 				
 			// The destination is resolved after the socket is bound, so a name that cannot be
-			// resolved throws while udpClient is already open.
-			SetNewTxDestination(remotePort, remoteHostName); 
+			// resolved closes udpClient again before the error goes on.
+			try {
+				SetNewTxDestination(remotePort, remoteHostName); 
+			} catch {
+				udpClient.Close();
+				throw;
+			}
 			
 			// Data left over from an earlier session is discarded.
 			localTxBuffLen = 0;
@@ -271,6 +276,8 @@ namespace ClearTerminal
 
 		public override void DriverClose()
 		{
+			// A pending flush would otherwise send on the closed client.
+			flushTimer.Change(Timeout.Infinite, Timeout.Infinite);
 			udpClient.Close();
 			controlPanel.Visible = false;
 			Logger.sysLog.LogInfo("Closed UDP connection.");

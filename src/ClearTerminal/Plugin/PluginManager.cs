@@ -160,8 +160,9 @@ namespace ClearTerminal.Plugin
         internal static void OnIncomingData(byte[] data, int count)
         {
             // Each plugin gets its own copy of the first count bytes, so one plugin changing its
-            // buffer cannot affect another. Handlers run in list order on the calling thread.
-            foreach (PluginListEntry e in pluginList)
+            // buffer cannot affect another. Handlers run in list order on the calling thread, over a
+            // copy of the list, since a handler may load or unload plugins.
+            foreach (PluginListEntry e in pluginList.ToArray())
             {
                 byte[] temp = new byte[count];
                 Buffer.BlockCopy(data, 0, temp, 0, count);
