@@ -20,6 +20,7 @@ namespace ClearTerminal
 			format.LineAlignment = StringAlignment.Center;
 			format.Trimming = StringTrimming.EllipsisCharacter;
 			using (brush)
+			using (format)
 				e.Graphics.DrawString(Text, Font, brush, ClientRectangle, format);
 		}
 	}

@@ -270,16 +270,18 @@ namespace ClearTerminal
                     Logger.sysLog.LogInfo("Checking for latest updates.");
 
                     HttpWebRequest req = (HttpWebRequest)WebRequest.Create(VERSION_URL);
-                    HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
-                    Stream s = resp.GetResponseStream();
-                    StreamReader readStream = new StreamReader(s);
-
-                    string data;
-                    while ((data = readStream.ReadLine()) != null)
+                    using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
                     {
-                        ProcessEntry(data, "Version:", "LatestVersion");
-                        ProcessEntry(data, "Tag:", "GARBEREXSlogan");
-                        ProcessEntry(data, "ClearTerminalURL:", "ClearTerminalURL");
+                        Stream s = resp.GetResponseStream();
+                        StreamReader readStream = new StreamReader(s);
+
+                        string data;
+                        while ((data = readStream.ReadLine()) != null)
+                        {
+                            ProcessEntry(data, "Version:", "LatestVersion");
+                            ProcessEntry(data, "Tag:", "GARBEREXSlogan");
+                            ProcessEntry(data, "ClearTerminalURL:", "ClearTerminalURL");
+                        }
                     }
                     CompletedOK = true;
 

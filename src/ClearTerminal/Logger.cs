@@ -80,8 +80,9 @@ namespace ClearTerminal {
 				entry[nextEntrySlot].moduleName = moduleName;
 				
 				// Fire an event informing listeners that a new log entry exists
-				if(NewLoggerItem_Event != null)
-					NewLoggerItem_Event(entry[nextEntrySlot]);
+				NewLoggerItemEventHandler handler = NewLoggerItem_Event;
+				if(handler != null)
+					handler(entry[nextEntrySlot]);
 
 				// With 5000 slots, slot 4999 wraps to 0, where the next entry overwrites the
 				// oldest.

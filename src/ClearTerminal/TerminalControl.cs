@@ -2024,9 +2024,13 @@ namespace ClearTerminal
 				Point mousePos = PointToClient(Control.MousePosition);
 				ClientPointToBuffer(mousePos.X, mousePos.Y, out row, out col);
 				
-				// row here is not adjusted by lineOrigin, so it is used directly as a buffer
-				// index.
-				if (row >= numLines || buff[row] == null)
+				if (row >= numLines)
+				{
+					return;
+				}
+				// The screen row becomes a buffer index, as in MouseMove.
+				row = (row + lineOrigin) % maxBufferLines;
+				if (buff[row] == null)
 				{
 					return;
 				}
@@ -2045,7 +2049,7 @@ namespace ClearTerminal
 				if (delimiterIndex == -1)
 				{
 					// No delimiter after the click means the word runs to the end of the line.
-					selection.endCol = buff[row].Length;
+					selection.endCol = buff[row].Length - 1;
 				}
 				else
 				{

@@ -126,8 +126,9 @@ namespace ClearTerminal.Plugin
         internal void InvokeOnDataReceived(byte[] data)
         {
             // With no subscribers, the data is dropped.
-            if (s != null)
-                s(data);
+            DataReceivedHandler handler = s;
+            if (handler != null)
+                handler(data);
         }
     }
 }
