@@ -122,11 +122,8 @@ namespace ClearTerminal.Tests
                 string file = Path.Combine(Path.GetTempPath(), "ct_full.txt");
                 File.Delete(file);
                 File.WriteAllText(file, "");
-                Ui.OnDialog(f => f.GetType().Name == "DialogForm", f =>
+                Ui.AnswerFileDialog(file, () =>
                 {
-                    object dialog = Ui.Field(f, "owner");
-                    ((ComboBox)Ui.Field(dialog, "fileNameComboBox")).Text = file;
-                    ((Button)Ui.Field(dialog, "openSaveButton")).PerformClick();
                     File.Delete(file);
                     Process.Start("ln", "-s /dev/full " + file).WaitForExit();
                 });

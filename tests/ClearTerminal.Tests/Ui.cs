@@ -156,15 +156,17 @@ namespace ClearTerminal.Tests
 
         /// <summary>
         /// Answers the next open or save file dialog with this path, as a user types it in
-        /// Mono's file dialog and clicks its Open/Save button.
+        /// Mono's file dialog and clicks its Open/Save button; then runs afterClick, if given,
+        /// before the dialog returns.
         /// </summary>
-        public static void AnswerFileDialog(string path)
+        public static void AnswerFileDialog(string path, Action afterClick = null)
         {
             OnDialog(f => f.GetType().Name == "DialogForm", f =>
             {
                 object dialog = Field(f, "owner");
                 ((ComboBox)Field(dialog, "fileNameComboBox")).Text = path;
                 ((Button)Field(dialog, "openSaveButton")).PerformClick();
+                afterClick?.Invoke();
             });
         }
 
