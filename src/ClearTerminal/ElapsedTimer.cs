@@ -60,7 +60,7 @@ namespace ClearTerminal
             if( QueryPerformanceCounter( ref i ) == 0 ) {
                 // Hardware is not supported, so stick with Environment.TickCount instead
                 useCompatibleTimer = true;
-                freq = 1000;        // ms for DateTime ticks
+                freq = 1000;        // ms for Environment.TickCount
                 // Cannot loop, because the flag set above sends the retry straight to TickCount.
                 return GetTicks();
             }

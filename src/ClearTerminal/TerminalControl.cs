@@ -25,7 +25,7 @@ namespace ClearTerminal
 		internal int					maxBufferLines;
 		protected int					physRows;
 		protected int					physCols;
-		internal int					cursorPhyX;
+		internal int					cursorPhysX;
 		internal int					cursorPhysY;
 		protected bool					updatesSuspended   = false;
 		protected bool					autoScrollOnUpdatesResumed = false;
@@ -39,7 +39,7 @@ namespace ClearTerminal
 		/// Entries 0..255 are the ANSI palette and entry 256 (SELECTED_STYLE_INDEX) is the
 		/// selection style, so the array needs one extra slot.
 		/// </summary>
-		protected Style[]				stylePallete	  = new Style[SELECTED_STYLE_INDEX + 1];
+		protected Style[]				stylePalette	  = new Style[SELECTED_STYLE_INDEX + 1];
 		/// <summary>
 		/// Index 15 is foreground color 15 on background color 0, because the palette stores the
 		/// foreground in the low four bits and the background in the high four bits.
@@ -86,9 +86,7 @@ namespace ClearTerminal
 		
 		protected void CreateCharMap()
 		{
-			// charMap has 256 entries. SELECTED_STYLE_INDEX is 0x100, so this loop fills every
-			// byte value.
-			for (int i=0;i<SELECTED_STYLE_INDEX;i++)
+			for (int i=0;i<TerminalLineEntry.charMap.Length;i++)
 			{
 				if (i >= 32 && i < 128)
 				{
@@ -122,7 +120,7 @@ namespace ClearTerminal
 				j++;
 			}
 			
-			wordDelimiters[j] = (char)'=';
+			wordDelimiters[j] = '=';
 			j++;
 			
 			wordDelimiters[j] = (char)0x7f;
@@ -258,7 +256,7 @@ namespace ClearTerminal
 			AutoScrollOnNewData = false;
 		}
 		
-		public void ScrollByPage(bool direction)
+		public void ScrollByPage(bool forward)
 		{
 			// True: page forwards; false: page backwards.
 			int y;
@@ -267,7 +265,7 @@ namespace ClearTerminal
 			// AutoScrollPosition reads back as negative offsets but is set with positive ones, so
 			// the sign is flipped before adding a page.
 			y = -p.Y;
-			y += direction? ClientRectangle.Height : -ClientRectangle.Height;
+			y += forward? ClientRectangle.Height : -ClientRectangle.Height;
 			AutoScrollPosition = new Point(AutoScrollPosition.X, y);
 			AutoScrollOnNewData = false;
 		}
@@ -330,7 +328,7 @@ namespace ClearTerminal
 			}
 			
 			StringComparison comparison;
-			string substr;
+			string lineText;
 			int foundIndex;
 			int counter = 0;
 			ElapsedTimer elapsed = new ElapsedTimer();
@@ -349,14 +347,14 @@ namespace ClearTerminal
 			while(true)
 			{
 				// infinite search - we'll check break conditions at the end of the loop.
-				substr = buff[searchInfo.cursorRow].ToString();
+				lineText = buff[searchInfo.cursorRow].ToString();
 				
 				switch(searchInfo.direction)
 				{
 					case SearchInfo.SearchDirection.Forward:
-						if (searchInfo.cursorCol < substr.Length)
+						if (searchInfo.cursorCol < lineText.Length)
 						{
-							foundIndex = substr.IndexOf(searchInfo.searchStr, searchInfo.cursorCol, comparison);
+							foundIndex = lineText.IndexOf(searchInfo.searchStr, searchInfo.cursorCol, comparison);
 						}
 						else
 						{
@@ -377,12 +375,12 @@ namespace ClearTerminal
 						else
 						{
 							// Try next row.
-							int newDex = (searchInfo.cursorRow + 1) % numLines;
+							int nextRow = (searchInfo.cursorRow + 1) % numLines;
 							// Reaching lineOrigin again means every line has been searched once,
 							// so the loop stops instead of wrapping around the ring forever.
-							if (newDex != lineOrigin)
+							if (nextRow != lineOrigin)
 							{
-								searchInfo.cursorRow = newDex;
+								searchInfo.cursorRow = nextRow;
 								searchInfo.cursorCol = 0;
 							}
 							else
@@ -396,9 +394,9 @@ namespace ClearTerminal
 					case SearchInfo.SearchDirection.Backward:
 						// A cursorCol of -1 (set after a match at column 0) means this line is
 						// finished, so the search moves to the row above.
-						if (substr.Length > 0 && searchInfo.cursorCol >= 0)
+						if (lineText.Length > 0 && searchInfo.cursorCol >= 0)
 						{
-							foundIndex = substr.LastIndexOf(searchInfo.searchStr, searchInfo.cursorCol, comparison);
+							foundIndex = lineText.LastIndexOf(searchInfo.searchStr, searchInfo.cursorCol, comparison);
 						}
 						else
 						{
@@ -659,7 +657,7 @@ namespace ClearTerminal
 				{
 					dy += maxBufferLines;
 				}
-				return new Point(cursorPhyX, virtRows - dy - 1);
+				return new Point(cursorPhysX, virtRows - dy - 1);
 			}
 		}
 		
@@ -677,7 +675,7 @@ namespace ClearTerminal
 			numLines = 1;
 			buff[0] = new TerminalLineEntry(currentStyleIndex);
 			screenClearStyle = currentStyleIndex;
-			cursorPhysY = cursorPhyX = 0;
+			cursorPhysY = cursorPhysX = 0;
 			lineOrigin = 0;
 			lastLineIndex = 0;
 			selection = null;
@@ -736,7 +734,7 @@ namespace ClearTerminal
 				{
 					// The timestamp must start at column 0, so a partly written line is first
 					// returned to the start.
-					if (cursorPhyX != 0)
+					if (cursorPhysX != 0)
 					{
 						CursorCR();
 					}
@@ -779,7 +777,7 @@ namespace ClearTerminal
 			{
 				// This must be evaluated before lastLineIndex changes, because CursorPos depends
 				// on it.
-				bool shouldInvalidate = (CursorPos.Y == (virtRows - 1));
+				bool cursorOnBottomRow = (CursorPos.Y == (virtRows - 1));
 				lastLineIndex++;
 				if (lastLineIndex == maxBufferLines)
 				{
@@ -832,7 +830,7 @@ namespace ClearTerminal
 						// A line that appears below the visible bottom row gets the screen clear
 						// style. A line created while the cursor is on the bottom row gets the
 						// current style.
-						buff[cursorPhysY] = new TerminalLineEntry( !shouldInvalidate? screenClearStyle : currentStyleIndex);
+						buff[cursorPhysY] = new TerminalLineEntry( !cursorOnBottomRow? screenClearStyle : currentStyleIndex);
 					}
 					AdjustScrollBars();
 				}
@@ -845,44 +843,44 @@ namespace ClearTerminal
 		public void CursorForward()
 		{
 			// There is no wrap: the cursor stops at the last virtual column.
-			if (cursorPhyX >= (virtCols - 1))
+			if (cursorPhysX >= (virtCols - 1))
 			{
 				return;
 			}
 			InvalidateCursor();
-			cursorPhyX++;
+			cursorPhysX++;
 			InvalidateCursor();
 		}
 
 		public void CursorBack()
 		{
-			if (cursorPhyX == 0)
+			if (cursorPhysX == 0)
 			{
 				return;
 			}
 			InvalidateCursor();
-			cursorPhyX--;
+			cursorPhysX--;
 			InvalidateCursor();
 		}
 
 		public void CursorCR()
 		{
 			InvalidateCursor();
-			cursorPhyX = 0;
+			cursorPhysX = 0;
 			InvalidateCursor();
 		}
 
 		public void CursorCRLF()
 		{
 			InvalidateCursor();
-			cursorPhyX = 0;
+			cursorPhysX = 0;
 			CursorLF();
 		}
 
 		protected void MoveCursorToPhysicalPosition(int x, int y)
 		{
 			InvalidateCursor();
-			cursorPhyX = x;
+			cursorPhysX = x;
 			cursorPhysY = y;
 			InvalidateCursor();
 		}
@@ -948,7 +946,7 @@ namespace ClearTerminal
 			{
 				throw new ArgumentOutOfRangeException("paletteIndex");
 			}
-			return stylePallete[paletteIndex];
+			return stylePalette[paletteIndex];
 		}
 		
 		public void SetStylePaletteEntry(int paletteIndex, Style newStyle)
@@ -957,24 +955,24 @@ namespace ClearTerminal
 			{
 				throw new ArgumentOutOfRangeException("paletteIndex");
 			}
-			SetStylePalleteEntryInternal(paletteIndex, newStyle);
+			SetStylePaletteEntryInternal(paletteIndex, newStyle);
 		}
 		
-		protected void SetStylePalleteEntryInternal(int paletteIndex, Style newStyle)
+		protected void SetStylePaletteEntryInternal(int paletteIndex, Style newStyle)
 		{
 			if (newStyle == null)
 			{
 				throw new ArgumentNullException("newStyle");
 			}
 			
-			if (stylePallete[paletteIndex] != null)
+			if (stylePalette[paletteIndex] != null)
 			{
 				// The replaced style is disposed, so callers must not keep using a Style they have
 				// handed over.
-				stylePallete[paletteIndex].Dispose();
+				stylePalette[paletteIndex].Dispose();
 			}
 			
-			stylePallete[paletteIndex] = newStyle;
+			stylePalette[paletteIndex] = newStyle;
 			Invalidate();
 		}	
 		
@@ -982,12 +980,12 @@ namespace ClearTerminal
 		{
 			get
 			{
-				return stylePallete[SELECTED_STYLE_INDEX];
+				return stylePalette[SELECTED_STYLE_INDEX];
 			}
 			
 			set
 			{
-				SetStylePalleteEntryInternal(SELECTED_STYLE_INDEX, value);
+				SetStylePaletteEntryInternal(SELECTED_STYLE_INDEX, value);
 			}
 		}
 		
@@ -1021,7 +1019,7 @@ namespace ClearTerminal
 				{
 					// With wrap on, only the rest of the current virtual line is written, and
 					// anything beyond it goes to the next line.
-					maxCharInLine = virtCols - cursorPhyX;
+					maxCharInLine = virtCols - cursorPhysX;
 				}
 				else
 				{
@@ -1033,8 +1031,8 @@ namespace ClearTerminal
 					numBytesToCopy = maxCharInLine;
 				}
 				
-				buff[cursorPhysY].InsertData(currentStyleIndex, cursorPhyX, data, i + startIndex, numBytesToCopy);
-				InvalidateCells(cursorPhysY, cursorPhyX, numBytesToCopy);
+				buff[cursorPhysY].InsertData(currentStyleIndex, cursorPhysX, data, i + startIndex, numBytesToCopy);
+				InvalidateCells(cursorPhysY, cursorPhysX, numBytesToCopy);
 				
 				// When the data exactly fills the line, the cursor also wraps now instead of
 				// waiting for the next byte.
@@ -1048,7 +1046,7 @@ namespace ClearTerminal
 				}
 				else
 				{
-					MoveCursorToPhysicalPosition(cursorPhyX + numBytesToCopy, cursorPhysY);
+					MoveCursorToPhysicalPosition(cursorPhysX + numBytesToCopy, cursorPhysY);
 				}
 				i += numBytesToCopy;
 			}
@@ -1235,7 +1233,7 @@ namespace ClearTerminal
 				// find char/style pairs in the line.
 				if ((k1 < numLines) && (i < maxBufferLines) && (buff[k1] != null))
 				{
-					Style lineEndBackStyle = stylePallete[buff[k1].defaultStyle];
+					Style lineEndBackStyle = stylePalette[buff[k1].defaultStyle];
 					if (k < buff[k1].dataLength)
 					{
 						int lastIndexToRetrieve;
@@ -1264,10 +1262,10 @@ namespace ClearTerminal
 							p.X = fontWidth * charCounter + AutoScrollPosition.X;
 							// DrawText also fills the background color on Windows; Mono does not, so
 							// the cells are filled first.
-							g.FillRectangle(stylePallete[lineStyles[charsToDrawIndex]].BackBrush, p.X, p.Y, fontWidth * lineChars[charsToDrawIndex].Length, fontHeight);
+							g.FillRectangle(stylePalette[lineStyles[charsToDrawIndex]].BackBrush, p.X, p.Y, fontWidth * lineChars[charsToDrawIndex].Length, fontHeight);
 							TextRenderer.DrawText(g, lineChars[charsToDrawIndex], Font,
-									p, stylePallete[lineStyles[charsToDrawIndex]].ForeColor,
-									stylePallete[lineStyles[charsToDrawIndex]].BackColor,
+									p, stylePalette[lineStyles[charsToDrawIndex]].ForeColor,
+									stylePalette[lineStyles[charsToDrawIndex]].BackColor,
 									formatFlags);
 							charCounter += lineChars[charsToDrawIndex].Length;
 						}
@@ -1285,14 +1283,14 @@ namespace ClearTerminal
 				{
 					// Rows with no line are still filled, again because the background is never
 					// painted by the base class.
-					g.FillRectangle(stylePallete[screenClearStyle].BackBrush, 0, p.Y, ClientSize.Width, fontHeight);
+					g.FillRectangle(stylePalette[screenClearStyle].BackBrush, 0, p.Y, ClientSize.Width, fontHeight);
 				}
 				
 				// Draw the cursor if it's in this row and we're in the visible portion.
-				if (Enabled && (k1 == cursorPhysY) && (k <= cursorPhyX) && (cursorPhyX <= rightCol) && (i < maxBufferLines))
+				if (Enabled && (k1 == cursorPhysY) && (k <= cursorPhysX) && (cursorPhysX <= rightCol) && (i < maxBufferLines))
 				{
-					p.X = fontWidth * cursorPhyX + AutoScrollPosition.X;
-					DrawCursor(g, buff[k1].StyleAt(cursorPhyX), buff[k1].CharAt(cursorPhyX), p.X, p.Y);
+					p.X = fontWidth * cursorPhysX + AutoScrollPosition.X;
+					DrawCursor(g, buff[k1].StyleAt(cursorPhysX), buff[k1].CharAt(cursorPhysX), p.X, p.Y);
 				}
 			}
 		}
@@ -1307,13 +1305,11 @@ namespace ClearTerminal
 				return;
 			}
 			
-			Style s = stylePallete[charStyle];
-			Color fgColor = s.ForeColor;
+			Style s = stylePalette[charStyle];
 			// Each channel is inverted, so the cursor contrasts with the cell. For example,
 			// foreground (255,255,255) becomes (0,0,0).
-			Color cursorForeColor = Color.FromArgb(fgColor.R ^ 0xff, s.ForeColor.G ^ 0xff, s.ForeColor.B ^ 0xff);
-			Color bgColor = s.BackColor;
-			Color cursorBackColor = Color.FromArgb(bgColor.R ^ 0xff, s.BackColor.G ^ 0xff, s.BackColor.B ^ 0xff);
+			Color cursorForeColor = Color.FromArgb(s.ForeColor.R ^ 0xff, s.ForeColor.G ^ 0xff, s.ForeColor.B ^ 0xff);
+			Color cursorBackColor = Color.FromArgb(s.BackColor.R ^ 0xff, s.BackColor.G ^ 0xff, s.BackColor.B ^ 0xff);
 			
 			if (Focused)
 			{
@@ -1352,12 +1348,12 @@ namespace ClearTerminal
 		{
 			get
 			{
-				return stylePallete[currentStyleIndex].BackColor;
+				return stylePalette[currentStyleIndex].BackColor;
 			}
 			
 			set
 			{
-				stylePallete[currentStyleIndex].BackColor = value;
+				stylePalette[currentStyleIndex].BackColor = value;
 				base.BackColor = value;
 				Invalidate();
 			}
@@ -1368,12 +1364,12 @@ namespace ClearTerminal
 		{
 			get
 			{
-				return stylePallete[currentStyleIndex].ForeColor;			
+				return stylePalette[currentStyleIndex].ForeColor;			
 			}
 
 			set
 			{
-				stylePallete[currentStyleIndex].ForeColor = value;
+				stylePalette[currentStyleIndex].ForeColor = value;
 				base.ForeColor = value;
 				Invalidate();
 			}
@@ -1499,7 +1495,7 @@ namespace ClearTerminal
 			for (int i=0; i<SELECTED_STYLE_INDEX; i++)
 			{
 				// high four bits -> background color; low four bits -> foreground color.
-				stylePallete[i] = new Style(GetANSIColorEntry(i % 16), GetANSIColorEntry(i / 16));
+				stylePalette[i] = new Style(GetANSIColorEntry(i % 16), GetANSIColorEntry(i / 16));
 			}
 		}
 		
@@ -1595,8 +1591,7 @@ namespace ClearTerminal
 			}
 			// The scroll range covers every line in the buffer, or minRows if there are fewer
 			// lines, so the screen is always at least minRows high.
-			Size newMin = new Size(minCols * fontWidth, rowsToScroll * fontHeight);
-			AutoScrollMinSize = newMin;
+			AutoScrollMinSize = new Size(minCols * fontWidth, rowsToScroll * fontHeight);
 		}
 		
 		protected void InvalidateCursor()
@@ -1605,7 +1600,7 @@ namespace ClearTerminal
 			{
 				return;
 			}
-			InvalidateCells(cursorPhysY, cursorPhyX, 1);
+			InvalidateCells(cursorPhysY, cursorPhysX, 1);
 		}
 		
 		protected void InvalidateCells(int row, int col, int numCells)
@@ -1881,44 +1876,42 @@ namespace ClearTerminal
 		{
 			int currentRow;
 			int currentCol;
-			int mouseRow;
-			int mouseCol;
-			// mouseRow holds the X coordinate and mouseCol holds Y, and the clamps below follow
-			// those meanings.
-			mouseRow = e.X;
-			mouseCol = e.Y;
+			int mouseX;
+			int mouseY;
+			mouseX = e.X;
+			mouseY = e.Y;
 			
 			if (!mouseTracking)
 			{
 				return;
 			}
 			
-			if (mouseCol > ClientRectangle.Height)
+			if (mouseY > ClientRectangle.Height)
 			{
-				mouseCol = ClientRectangle.Height - 1;
+				mouseY = ClientRectangle.Height - 1;
 			}
 			else
 			{
-				if (mouseCol < 0)
+				if (mouseY < 0)
 				{
-					mouseCol = 0;
-					mouseRow = 0;
+					mouseY = 0;
+					mouseX = 0;
 				}
 			}
 			
-			if (mouseRow > ClientRectangle.Width)
+			if (mouseX > ClientRectangle.Width)
 			{
-				mouseRow = ClientRectangle.Width - 1;
+				mouseX = ClientRectangle.Width - 1;
 			}
 			else
 			{
-				if (mouseRow < 0)
+				if (mouseX < 0)
 				{
-					mouseRow = 0;
+					mouseX = 0;
 				}
 			}
 			
-			ClientPointToBuffer(mouseRow, mouseCol, out currentRow, out currentCol);
+			ClientPointToBuffer(mouseX, mouseY, out currentRow, out currentCol);
 			// Clamped before wrapping, so a drag below the buffer cannot map onto the oldest
 			// lines.
 			if (currentRow >= maxBufferLines)
@@ -2204,9 +2197,9 @@ namespace ClearTerminal
 				// Can't change these to unsafe arrays because we're dealing with aggregates.
 				if (data == null || col >= dataLength)
 				{
-					return (int) defaultStyle;
+					return defaultStyle;
 				}
-				return (int) styleData[col];
+				return styleData[col];
 			}
 			
 			public int GetStringDataWithStyle(int startIndex, int endIndex, SelectionInfo selection,

@@ -51,7 +51,7 @@ namespace ClearTerminal
 
     public Point PhysicalCursor
     {
-      get { return new Point(myTerm.cursorPhyX, myTerm.cursorPhysY); }
+      get { return new Point(myTerm.cursorPhysX, myTerm.cursorPhysY); }
     }
   }
 }
