@@ -13,7 +13,6 @@ private UDPConnection myConn;
 private void UDPConnectionOptions_Load(object sender, EventArgs e) {
 UdpRemotePort.Text = remotePort.ToString();
 UdpRemoteServer.Text = remoteHostName.ToString();
-UdpPacketSizeText.Text = flushLen.ToString();
 UdpDebugCheckBox.Checked = debug;
 
 // Any length of zero or less shows the default of 512 instead.
@@ -43,8 +42,8 @@ catch {MessageBox.Show("Invalid flush time. The time must be greater than zero."
 } else {
 flushTime = -1;
 }
-try {flushLen = Int32.Parse(UdpPacketSizeText.Text);if (flushLen <= 0 || flushLen > 65536) throw new Exception();}
-catch {MessageBox.Show("Invalid packet flush length. The length must be greater than zero and less than or equal to " + 65536, "Invalid Packet Flush Length", MessageBoxButtons.OK, MessageBoxIcon.Error);return;}
+try {flushLen = Int32.Parse(UdpPacketSizeText.Text);if (flushLen <= 0 || flushLen > UDPConnection.MAX_PACKET_LEN) throw new Exception();}
+catch {MessageBox.Show("Invalid packet flush length. The length must be greater than zero and less than or equal to " + UDPConnection.MAX_PACKET_LEN, "Invalid Packet Flush Length", MessageBoxButtons.OK, MessageBoxIcon.Error);return;}
 // If this throws, the dialog stays open, but the host and flush fields are already overwritten.
 try {
 myConn.SetNewTxDestination(remotePort, remoteHostName);

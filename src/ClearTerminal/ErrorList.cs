@@ -1,5 +1,5 @@
 /*
- * Error.cs
+ * ErrorList.cs
  * A mechanism for stacking error messages and getting them off the stack in order.
  */
 

@@ -58,21 +58,21 @@ namespace ClearTerminal
             int cnt;
             int key;
             string name, data;
-            bool num_not_found;
+            bool notFound;
 
             // A missing count means nothing was saved, so defaults are generated. A saved count of
             // zero loads an empty list.
-            cnt = storage.ReadInt("NumberOfHotkeys", out num_not_found);
+            cnt = storage.ReadInt("NumberOfHotkeys", out notFound);
             
-            if (num_not_found == false)
+            if (!notFound)
             {
                 for (int i = 0; i < cnt; i++)
                 {
                     HotKeyItem hki = new HotKeyItem();
-                    key = storage.ReadInt("HotKeyKey_" + i.ToString(), out num_not_found);
+                    key = storage.ReadInt("HotKeyKey_" + i.ToString(), out notFound);
                     // Any missing field stops loading. Items read so far stay in the list and the
                     // rest are dropped.
-                    if (num_not_found == true)
+                    if (notFound)
                         return;
                     hki.key = (HotKeyItem.HotKey)key;
 

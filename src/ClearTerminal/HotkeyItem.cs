@@ -118,8 +118,7 @@ namespace ClearTerminal
         {
             get
             {
-                string prop = data;
-                return prop.TrimEnd(new char[] { '\r', '\n' });
+                return data.TrimEnd(new char[] { '\r', '\n' });
             }
         }
 

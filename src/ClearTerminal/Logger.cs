@@ -1,5 +1,5 @@
 /*
- * SysLog.cs
+ * Logger.cs
  * Primitive global logging + event-fired-on-new-log-entry framework
  */
  

@@ -25,8 +25,7 @@ namespace ClearTerminal
         {
             LineWrapCheckBox.Checked = term.LineWrap;
             BufferLinesTextBox.Text = term.MaxBufferLines.ToString(CultureInfo.InvariantCulture);
-            int historySize = main.maxCommandHistoryCount;
-            HistorySizeTextBox.Text = historySize.ToString(CultureInfo.InvariantCulture);
+            HistorySizeTextBox.Text = main.maxCommandHistoryCount.ToString(CultureInfo.InvariantCulture);
             MinRowsTextBox.Text = term.MinDimensions.Height.ToString(CultureInfo.InvariantCulture);
             MinColsTextBox.Text = term.MinDimensions.Width.ToString(CultureInfo.InvariantCulture);
         }

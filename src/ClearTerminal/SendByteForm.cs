@@ -101,8 +101,7 @@ namespace ClearTerminal
             int x = selX - width / 2;
             int y = selY - height / 2;
 
-            Rectangle scaledRect = new Rectangle(x + imagePos.X, y + imagePos.Y, width, height);
-            return scaledRect;
+            return new Rectangle(x + imagePos.X, y + imagePos.Y, width, height);
         }
         protected override void OnPaint(PaintEventArgs e)
         {
@@ -142,8 +141,7 @@ namespace ClearTerminal
                 return;
             }
 
-            Rectangle scaledRect = GetScaledRect(val);
-            Invalidate(scaledRect);
+            Invalidate(GetScaledRect(val));
 
             ValLabel.Text = string.Format("Hex 0x{0:X2}, Dec: {1}, Oct: {2}{3}{4}", val, val, (val >> 6) & 7, (val >> 3) & 7, val & 7);
 

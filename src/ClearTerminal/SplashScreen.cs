@@ -24,7 +24,7 @@ namespace ClearTerminal
 			int count = 0;
 			foreach (string str in defaultAds)
 			{
-				Program.GARBEREXReg.SetKeyValue("SplashScreen_" + count.ToString(), defaultAds[count]);
+				Program.GARBEREXReg.SetKeyValue("SplashScreen_" + count.ToString(), str);
 				count++;
 			}
 

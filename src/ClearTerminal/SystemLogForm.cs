@@ -158,12 +158,12 @@ namespace ClearTerminal
 			if (logList.InvokeRequired)
 			{
 				// try again
-				Logger.NewLoggerItemEventHandler Delegate = new Logger.NewLoggerItemEventHandler( OnNewLogEntry );
+				Logger.NewLoggerItemEventHandler handler = new Logger.NewLoggerItemEventHandler( OnNewLogEntry );
 				object[] arguments = new object[] { entry };
 				// BeginInvoke only queues the call on the UI thread and returns, so the logging
 				// thread never waits for the form; the queued call comes back through the else
 				// branch.
-				BeginInvoke( Delegate, arguments );
+				BeginInvoke( handler, arguments );
 			}
 			else
 			{
@@ -467,16 +467,16 @@ namespace ClearTerminal
 		/// <param name="e"></param>
 		private void logList_DoubleClick(object sender, EventArgs e)
 		{
-			ListView.SelectedListViewItemCollection item = logList.SelectedItems;
+			ListView.SelectedListViewItemCollection selectedItems = logList.SelectedItems;
 
 			// Details are shown only when exactly one row is selected.
-			if (item.Count == 1)
+			if (selectedItems.Count == 1)
 			{
 				// SubItems keep the order set in AddEntry (date, time, module, message) even when
 				// the user drags the columns into another order.
-				string message = item[0].SubItems[0].Text + " at " + item[0].SubItems[1].Text + Environment.NewLine;
-				message = message + "Module: " + item[0].SubItems[2].Text + Environment.NewLine;
-				message = message + Environment.NewLine + item[0].SubItems[3].Text;
+				string message = selectedItems[0].SubItems[0].Text + " at " + selectedItems[0].SubItems[1].Text + Environment.NewLine;
+				message = message + "Module: " + selectedItems[0].SubItems[2].Text + Environment.NewLine;
+				message = message + Environment.NewLine + selectedItems[0].SubItems[3].Text;
 
 				MessageBox.Show(this, message, "Event Details");
 			}

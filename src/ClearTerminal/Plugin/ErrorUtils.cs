@@ -108,7 +108,7 @@ namespace ClearTerminal.Plugin
             {
                 // The title and button text are fixed here, and no caller can change them through
                 // this overload.
-                ef.Text = "Error: " + this.ToString(); ;
+                ef.Text = "Error: " + this.ToString();
                 ef.SetIgnoreButtonText("Abort and close the profile");
                 ef.ShowDialog(Program.mainForm);
             }

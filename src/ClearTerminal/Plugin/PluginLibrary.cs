@@ -17,18 +17,18 @@ namespace ClearTerminal.Plugin
         /// Backing delegate for OnDataReceived. The synchronized add and remove accessors lock on
         /// this instance, so concurrent subscriptions do not lose handlers.
         /// </summary>
-        private DataReceivedHandler s;
+        private DataReceivedHandler dataReceived;
         public event DataReceivedHandler OnDataReceived
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             add
             {
-                s += value;
+                dataReceived += value;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove
             {
-                s -= value;
+                dataReceived -= value;
             }
         }
 
@@ -126,7 +126,7 @@ namespace ClearTerminal.Plugin
         internal void InvokeOnDataReceived(byte[] data)
         {
             // With no subscribers, the data is dropped.
-            DataReceivedHandler handler = s;
+            DataReceivedHandler handler = dataReceived;
             if (handler != null)
                 handler(data);
         }

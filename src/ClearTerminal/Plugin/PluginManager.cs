@@ -14,10 +14,10 @@ namespace ClearTerminal.Plugin
         public IPlugin plugin;
         public PluginLibrary lib;
 
-        public PluginListEntry(IPlugin p, PluginLibrary l)
+        public PluginListEntry(IPlugin plugin, PluginLibrary lib)
         {
-            plugin = p;
-            lib = l;
+            this.plugin = plugin;
+            this.lib = lib;
         }
     }
 
@@ -81,7 +81,7 @@ namespace ClearTerminal.Plugin
 
                     // A failed Initialize aborts the whole load. Plugins from the same assembly
                     // already added stay in the list.
-                    if (plugin.Initialize(library) == false)
+                    if (!plugin.Initialize(library))
                     {
                         plugin = null;
                         throw new Exception("Plugin initialization failed.");
@@ -93,7 +93,7 @@ namespace ClearTerminal.Plugin
                     found = true;
                 }
             }
-            if (found == false)
+            if (!found)
             {
                 throw new Exception("Invalid ClearTerminal plugin. No implementation of IPlugin found in the assembly.");
             }
