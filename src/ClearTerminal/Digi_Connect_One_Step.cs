@@ -272,15 +272,14 @@ namespace ClearTerminal
                     HttpWebRequest req = (HttpWebRequest)WebRequest.Create(VERSION_URL);
                     using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
                     {
-                        Stream s = resp.GetResponseStream();
-                        StreamReader readStream = new StreamReader(s);
+                        StreamReader readStream = new StreamReader(resp.GetResponseStream());
 
                         string data;
                         while ((data = readStream.ReadLine()) != null)
                         {
-                            ProcessEntry(data, "Version:", "LatestVersion");
+                            ProcessEntry(data, "Version:", RegistryIO.REG_LATEST_VERSION);
                             ProcessEntry(data, "Tag:", "GARBEREXSlogan");
-                            ProcessEntry(data, "ClearTerminalURL:", "ClearTerminalURL");
+                            ProcessEntry(data, "ClearTerminalURL:", RegistryIO.REG_CLEARTERMINAL_URL);
                         }
                     }
                     CompletedOK = true;

@@ -179,7 +179,7 @@ namespace ClearTerminal
             term.SetStyle(RX_DATA_STYLE_INDEX);
             term.ClearBuffer();
 
-            // Try to make sure that the XYBox doesn't swallow mousewheel scroll events.
+            // Try to make sure that the combo box doesn't swallow mousewheel scroll events.
             CommandBox.MouseWheel += new MouseEventHandler(CommandBox_MouseWheel);
 
             // Create a slightly-faded-gray palette color for our slogan, 
@@ -223,12 +223,12 @@ namespace ClearTerminal
                 {
                     // Entries are written as CommandHistory_0, CommandHistory_1 and so on, in list
                     // order, so reloading restores the same order.
-                    storage.SetKeyValue("CommandHistory_" + i.ToString(), CommandBox.Items[i]);
+                    storage.SetKeyValue(Settings.COMMAND_HISTORY_BASE + i.ToString(), CommandBox.Items[i]);
                 }
                 // An empty entry right after the last item marks the end of the list. Loading
                 // stops at the first empty or missing entry, so leftover higher-numbered entries
                 // from an older, longer list are never read back.
-                storage.SetKeyValue("CommandHistory_" + CommandBox.Items.Count.ToString(), "");
+                storage.SetKeyValue(Settings.COMMAND_HISTORY_BASE + CommandBox.Items.Count.ToString(), "");
             }
 
             // Save colors
@@ -237,45 +237,45 @@ namespace ClearTerminal
                 // Colours are stored as ARGB integers taken from the two palette entries and the
                 // selection style. The loader rebuilds the same entries from them.
                 Color myColor = term.GetStylePaletteEntry(RX_DATA_STYLE_INDEX).ForeColor;
-                storage.SetKeyValue("ForegroundColor", myColor.ToArgb());
+                storage.SetKeyValue(Settings.FG_COLOR, myColor.ToArgb());
 
                 myColor = term.GetStylePaletteEntry(RX_DATA_STYLE_INDEX).BackColor;
-                storage.SetKeyValue("BackgroundColor", myColor.ToArgb());
+                storage.SetKeyValue(Settings.BG_COLOR, myColor.ToArgb());
 
                 myColor = term.GetStylePaletteEntry(ECHOED_STYLE_INDEX).ForeColor;
-                storage.SetKeyValue("CommandColor", myColor.ToArgb());
+                storage.SetKeyValue(Settings.COMMAND_COLOR, myColor.ToArgb());
 
-                storage.SetKeyValue("SelectionForegroundColor", term.SelectionStyle.ForeColor.ToArgb());
-                storage.SetKeyValue("SelectionBackgroundColor", term.SelectionStyle.BackColor.ToArgb());
+                storage.SetKeyValue(Settings.SELECTION_FG_COLOR, term.SelectionStyle.ForeColor.ToArgb());
+                storage.SetKeyValue(Settings.SELECTION_BG_COLOR, term.SelectionStyle.BackColor.ToArgb());
             }
 
             // Save font
             if ((saveMask & SaveSettingsForm.SAVEMASK_FONTS) != 0)
             {
-                storage.SetKeyValue("FontName", term.Font.Name);
+                storage.SetKeyValue(Settings.FONT_NAME, term.Font.Name);
                 // The font size is stored as a string, and the loader reads it back with
                 // float.Parse. Both sides use the current culture's number format.
-                storage.SetKeyValue("FontSize", term.Font.Size.ToString());
-                storage.SetKeyValue("FontStyle", (int)term.Font.Style);
+                storage.SetKeyValue(Settings.FONT_SIZE, term.Font.Size.ToString());
+                storage.SetKeyValue(Settings.FONT_STYLE, (int)term.Font.Style);
             }
 
             // Save views
             if ((saveMask & SaveSettingsForm.SAVEMASK_VIEW_SETTINGS) != 0)
             {
-                storage.SetKeyValue("TimestampMode", (int)timestampingMode);
-                storage.SetKeyValue("DisplayMode", (int)displayMode);
-                storage.SetKeyValue("LineWrapping", (term.LineWrap) ? 1 : 0);
-                storage.SetKeyValue("BufferLines", term.MaxBufferLines);
-                storage.SetKeyValue("MaxCommandHistory", maxCommandHistoryCount);
-                storage.SetKeyValue("MinVirtualRows", term.MinDimensions.Height);
-                storage.SetKeyValue("MinVirtualCols", term.MinDimensions.Width);
+                storage.SetKeyValue(Settings.TIMESTAMP_MODE, (int)timestampingMode);
+                storage.SetKeyValue(Settings.DISPLAY_MODE, (int)displayMode);
+                storage.SetKeyValue(Settings.LINEWRAPPING, (term.LineWrap) ? 1 : 0);
+                storage.SetKeyValue(Settings.BUFFER_LINES, term.MaxBufferLines);
+                storage.SetKeyValue(Settings.MAX_COMMAND_HISTORY, maxCommandHistoryCount);
+                storage.SetKeyValue(Settings.MIN_VIRTUAL_ROWS, term.MinDimensions.Height);
+                storage.SetKeyValue(Settings.MIN_VIRTUAL_COLS, term.MinDimensions.Width);
             }
 
             // Save current connection
             if ((saveMask & SaveSettingsForm.SAVEMASK_CONNECTION_SETTINGS) != 0 && connection != null)
             {
                 // Make a note of the connection type, then get it to write its own specific settings
-                storage.SetKeyValue("ConnectionType", connection.DriverID);
+                storage.SetKeyValue(Settings.CONNECTION_TYPE, connection.DriverID);
                 // The connection type is stored first, so the loader can pick the class to
                 // construct before that class reads its own settings.
                 connection.SaveSettingsToStorage(storage);
@@ -290,14 +290,14 @@ namespace ClearTerminal
             Logger.sysLog.LogInfo("Loading all settings from " + storage.ToString());
 
             // Get command history, if any
-            int numToRead;
+            int intValue;
             bool error;
             // The limit is read before the history so that the loop below caps the entries at the
             // stored value.
-            numToRead = storage.ReadInt("MaxCommandHistory", out error);
+            intValue = storage.ReadInt(Settings.MAX_COMMAND_HISTORY, out error);
             if (!error)
             {
-                maxCommandHistoryCount = numToRead;
+                maxCommandHistoryCount = intValue;
             }
             string str;
             int i = 0;
@@ -305,7 +305,7 @@ namespace ClearTerminal
             // only while i is below maxCommandHistoryCount.
             do
             {
-                str = storage.ReadString("CommandHistory_" + i.ToString());
+                str = storage.ReadString(Settings.COMMAND_HISTORY_BASE + i.ToString());
                 if (str == null || str.Length == 0)
                 {
                     // All out of data to load...
@@ -330,38 +330,38 @@ namespace ClearTerminal
             Color mySelectionBGColor = DEFAULT_SELECTION_BG_COLOR;
 
             // Get some colors
-            numToRead = storage.ReadInt("BackgroundColor", out error);
+            intValue = storage.ReadInt(Settings.BG_COLOR, out error);
             // The background colour is shared by the data and command styles. If it is missing,
             // neither style is changed.
             if (!error)
             {
-                myBGColor = Color.FromArgb(numToRead);
+                myBGColor = Color.FromArgb(intValue);
                 // The data style is replaced only when both its background and foreground were
                 // read. A lone foreground value is ignored.
-                numToRead = storage.ReadInt("ForegroundColor", out error);
+                intValue = storage.ReadInt(Settings.FG_COLOR, out error);
                 if (!error)
                 {
-                    myFGColor = Color.FromArgb(numToRead);
+                    myFGColor = Color.FromArgb(intValue);
                     term.SetStylePaletteEntry(RX_DATA_STYLE_INDEX, new Style(myFGColor, myBGColor));
                 }
-                numToRead = storage.ReadInt("CommandColor", out error);
+                intValue = storage.ReadInt(Settings.COMMAND_COLOR, out error);
                 if (!error)
                 {
-                    myCommandColor = Color.FromArgb(numToRead);
+                    myCommandColor = Color.FromArgb(intValue);
                     // The command style reuses the background just read. It is set even when the
                     // foreground key was missing.
                     term.SetStylePaletteEntry(ECHOED_STYLE_INDEX, new Style(myCommandColor, myBGColor));
                 }
             }
             // The selection style is replaced only when both selection colours are present.
-            numToRead = storage.ReadInt("SelectionBackgroundColor", out error);
+            intValue = storage.ReadInt(Settings.SELECTION_BG_COLOR, out error);
             if (!error)
             {
-                mySelectionBGColor = Color.FromArgb(numToRead);
-                numToRead = storage.ReadInt("SelectionForegroundColor", out error);
+                mySelectionBGColor = Color.FromArgb(intValue);
+                intValue = storage.ReadInt(Settings.SELECTION_FG_COLOR, out error);
                 if (!error)
                 {
-                    mySelectionFGColor = Color.FromArgb(numToRead);
+                    mySelectionFGColor = Color.FromArgb(intValue);
                     term.SelectionStyle = new Style(mySelectionFGColor, mySelectionBGColor);
                 }
             }
@@ -373,18 +373,18 @@ namespace ClearTerminal
             // current font.
             try
             {
-                str = storage.ReadString("FontName");
+                str = storage.ReadString(Settings.FONT_NAME);
                 if (str != null)
                 {
                     string myName = str;
-                    str = storage.ReadString("FontSize");
+                    str = storage.ReadString(Settings.FONT_SIZE);
                     if (str != null)
                     {
                         float mySize = float.Parse(str);
-                        numToRead = storage.ReadInt("FontStyle", out error);
+                        intValue = storage.ReadInt(Settings.FONT_STYLE, out error);
                         if (!error)
                         {
-                            FontStyle myStyle = (FontStyle)numToRead;
+                            FontStyle myStyle = (FontStyle)intValue;
                             term.Font = new Font(myName, mySize, myStyle);
                         }
                     }
@@ -396,13 +396,13 @@ namespace ClearTerminal
             }
 
             // The stored integer is cast straight to the enum with no range check here.
-            TimestampModeEnum myNewTimestampMode = (TimestampModeEnum)storage.ReadInt("TimestampMode", out error);
+            TimestampModeEnum myNewTimestampMode = (TimestampModeEnum)storage.ReadInt(Settings.TIMESTAMP_MODE, out error);
             if (!error)
             {
                 timestampingMode = myNewTimestampMode;
             }
 
-            DisplayModeEnum myNewDisplayMode = (DisplayModeEnum)storage.ReadInt("DisplayMode", out error);
+            DisplayModeEnum myNewDisplayMode = (DisplayModeEnum)storage.ReadInt(Settings.DISPLAY_MODE, out error);
             if (!error)
             {
                 displayMode = myNewDisplayMode;
@@ -414,35 +414,35 @@ namespace ClearTerminal
             decimalToolStripMenuItem.Checked = (displayMode == DisplayModeEnum.Decimal);
             mixedToolStripMenuItem.Checked = (displayMode == DisplayModeEnum.Mixed);
 
-            numToRead = storage.ReadInt("LineWrapping", out error);
+            intValue = storage.ReadInt(Settings.LINEWRAPPING, out error);
             if (!error)
             {
-                term.LineWrap = (numToRead == 0) ? false : true;
+                term.LineWrap = intValue != 0;
             }
 
-            numToRead = storage.ReadInt("BufferLines", out error);
+            intValue = storage.ReadInt(Settings.BUFFER_LINES, out error);
             if (!error)
             {
-                term.MaxBufferLines = numToRead;
+                term.MaxBufferLines = intValue;
             }
 
             // This starts from the current dimensions, so a missing row or column value keeps its
             // current value rather than becoming zero.
             Size myMinVirtSize = term.MinDimensions;
-            numToRead = storage.ReadInt("MinVirtualRows", out error);
+            intValue = storage.ReadInt(Settings.MIN_VIRTUAL_ROWS, out error);
             if (!error)
             {
-                myMinVirtSize.Height = numToRead;
+                myMinVirtSize.Height = intValue;
             }
-            numToRead = storage.ReadInt("MinVirtualCols", out error);
+            intValue = storage.ReadInt(Settings.MIN_VIRTUAL_COLS, out error);
             if (!error)
             {
-                myMinVirtSize.Width = numToRead;
+                myMinVirtSize.Width = intValue;
             }
             term.MinDimensions = myMinVirtSize;
 
             // Get what we were doing before, if we were doing something
-            str = storage.ReadString("ConnectionType");
+            str = storage.ReadString(Settings.CONNECTION_TYPE);
             // Without a ConnectionType entry, the current connection, if any, is kept untouched.
             if (str != null)
             {
@@ -486,7 +486,7 @@ namespace ClearTerminal
         protected void DoInitialSettings()
         {
             // See what our first start switch is (no harm if it doesn't exist) and set up the app accordingly
-            if (Program.GARBEREXReg.KeyExists("FirstStartup"))
+            if (Program.GARBEREXReg.KeyExists(RegistryIO.REG_FIRST_STARTUP))
             {
                 // OK, we're just normal starting up...
                 firstRun = false;
@@ -497,7 +497,7 @@ namespace ClearTerminal
                 firstRun = true;
                 // The marker is written before anything else, so the next launch takes the load
                 // path even if this run ends early.
-                Program.GARBEREXReg.SetKeyValue("FirstStartup", "no");
+                Program.GARBEREXReg.SetKeyValue(RegistryIO.REG_FIRST_STARTUP, "no");
             }
 
             // Get the initial slogan value and update the title
@@ -1544,7 +1544,7 @@ namespace ClearTerminal
             }
 
             // Update the "CopyToolStripMenuItem" button...
-            copyToolStripMenuItem.Enabled = (term.Selection == null) ? false : true;
+            copyToolStripMenuItem.Enabled = term.Selection != null;
         }
 
         protected void OnFormLoaded()
@@ -1570,14 +1570,14 @@ namespace ClearTerminal
         protected bool CheckVersion(bool forceRemind)
         {
             string LatestVersion, LastRemindedVersion;
-            DateTime LastRemindedDate;
+            DateTime NextReminderDate;
 
             // A forced check starts with CheckForNewer already true. The dialog is still shown
             // only when the versions differ.
             bool CheckForNewer = forceRemind;
 
             // Check for a new version
-            LatestVersion = Program.GARBEREXReg.ReadString("LatestVersion");
+            LatestVersion = Program.GARBEREXReg.ReadString(RegistryIO.REG_LATEST_VERSION);
             // With no stored latest version, nothing can be compared, so this reports up to date.
             if (LatestVersion == null)
             {
@@ -1587,7 +1587,7 @@ namespace ClearTerminal
             // Both sides are upper-cased and trimmed, so the comparison ignores case and
             // surrounding spaces.
             LatestVersion = LatestVersion.ToUpper().Trim();
-            string CurrentVersion = "1.01".ToUpper().Trim();
+            string CurrentVersion = BuildInfo.tag_name.ToUpper().Trim();
             if (CurrentVersion == "NONE")
             {
                 CurrentVersion = "(unofficial build)";
@@ -1595,7 +1595,7 @@ namespace ClearTerminal
             if (LatestVersion != CurrentVersion)
             {
                 // New version if we get here...
-                LastRemindedVersion = Program.GARBEREXReg.ReadString("LastRemindedVersion");
+                LastRemindedVersion = Program.GARBEREXReg.ReadString(RegistryIO.REG_LAST_REMINDED_VERSION);
                 if (LastRemindedVersion == null)
                 {
                     // First time we've found a different version, so check...
@@ -1609,14 +1609,14 @@ namespace ClearTerminal
                         // Still have the old version, so check date to see if it's time to remind again
                         try
                         {
-                            string tmpDate = Program.GARBEREXReg.ReadString("LastRemindedDate");
+                            string tmpDate = Program.GARBEREXReg.ReadString(RegistryIO.REG_NEXT_REMINDER);
                             // The date is stored as the string form of DateTime.ToBinary. A
                             // missing or malformed value throws, and the catch turns that into a
                             // reminder.
-                            LastRemindedDate = DateTime.FromBinary(long.Parse(tmpDate));
+                            NextReminderDate = DateTime.FromBinary(long.Parse(tmpDate));
                             // The stored value is the next reminder time, not the last one.
                             // Reminding is due once that time is now or earlier.
-                            if (LastRemindedDate.CompareTo(DateTime.Now) <= 0)
+                            if (NextReminderDate.CompareTo(DateTime.Now) <= 0)
                             {
                                 // Enough time has elapsed, so go notify again...
                                 CheckForNewer = true;
@@ -1644,30 +1644,30 @@ namespace ClearTerminal
                         f.ShowDialog();
 
                         // Figure out when to remind next time...
-                        LastRemindedDate = DateTime.Now;
+                        NextReminderDate = DateTime.Now;
                         // A Reminder value not listed below leaves the next reminder at now, so
                         // the next start reminds again.
                         switch (f.Reminder)
                         {
                             case NewVersionAvailableForm.ReminderEnum.Tomorrow:
-                                LastRemindedDate = LastRemindedDate.AddDays(1.0);
+                                NextReminderDate = NextReminderDate.AddDays(1.0);
                                 break;
 
                             case NewVersionAvailableForm.ReminderEnum.OneWeek:
-                                LastRemindedDate = LastRemindedDate.AddDays(7.0);
+                                NextReminderDate = NextReminderDate.AddDays(7.0);
                                 break;
 
                             case NewVersionAvailableForm.ReminderEnum.NotAgain:
                                 // DateTime.MaxValue is never earlier than now, so this version is
                                 // never mentioned again. A different latest version still triggers
                                 // a reminder.
-                                LastRemindedDate = DateTime.MaxValue;
+                                NextReminderDate = DateTime.MaxValue;
                                 break;
                         }
 
                         // Record the state so we just nag as intended...
-                        Program.GARBEREXReg.SetKeyValue("LastRemindedVersion", LatestVersion);
-                        Program.GARBEREXReg.SetKeyValue("LastRemindedDate", LastRemindedDate.ToBinary().ToString());
+                        Program.GARBEREXReg.SetKeyValue(RegistryIO.REG_LAST_REMINDED_VERSION, LatestVersion);
+                        Program.GARBEREXReg.SetKeyValue(RegistryIO.REG_NEXT_REMINDER, NextReminderDate.ToBinary().ToString());
                     }
                 }
 
@@ -1683,8 +1683,7 @@ namespace ClearTerminal
         {
             // BeginInvoke defers OnFormLoaded until after this Load handler has returned, so its
             // dialogs open over a form that is already set up.
-            MethodInvoker myMI = new MethodInvoker(this.OnFormLoaded);
-            this.BeginInvoke(myMI);
+            this.BeginInvoke(new MethodInvoker(this.OnFormLoaded));
 
         }
 

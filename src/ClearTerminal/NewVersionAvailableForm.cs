@@ -126,7 +126,7 @@ namespace ClearTerminal
          try
          {
             // Find web page.
-            string url = Program.GARBEREXReg.ReadString("ClearTerminalURL");
+            string url = Program.GARBEREXReg.ReadString(RegistryIO.REG_CLEARTERMINAL_URL);
             // A null result falls back to Program.GARBEREX_Webpage, so the link still opens a page.
             if (url == null)
                url = Program.GARBEREX_Webpage;
