@@ -130,8 +130,8 @@ namespace ClearTerminal
             // Capacity is checked against the whole request, so an async write is all-or-nothing.
             // Example: with an 8-byte buffer holding 6 bytes, a 3-byte write returns false and
             // nothing is queued.
-            int NumBytesAtEnd; // This variable represents the number of bytes that can fit from the start of the data buffer
-            int LengthToEnd;   // This variable indicates how many bytes to write from the start of the data buffer
+            int NumBytesAtEnd; // This variable represents the number of slots from the write index to the end of the data buffer
+            int LengthToEnd;   // This variable indicates how many bytes to write before the end of the data buffer
 
             // The writer thread reads txBytes and txBuffIndex under this same lock. The copy and
             // the index update must happen together for it to see a consistent ring.
@@ -214,10 +214,10 @@ namespace ClearTerminal
             WaitHandle[] waitHandles = { abort, TXQueueEmpty, AbortWriterThread };
             int numBytesToWrite = count;
 
-            int NumBytesAtEnd; // This variable represents the number of bytes that can fit from the start of the data buffer
-            int LengthToEnd;   // This variable indicates how many bytes to write from the start of the data buffer
+            int NumBytesAtEnd; // This variable represents the number of slots from the write index to the end of the data buffer
+            int LengthToEnd;   // This variable indicates how many bytes to write before the end of the data buffer
 
-            int count2;
+            int bytesThisPass;
 
             try
                 {
@@ -229,30 +229,30 @@ namespace ClearTerminal
                         // Each pass queues only as much as currently fits in the ring. Example: 64
                         // KB buffer, 10 bytes queued, 100,000 bytes to send. This pass takes
                         // 65,526 bytes and the rest waits for the next pass.
-                        count2 = (txMaxBuffLen - txBytes < numBytesToWrite) ? txMaxBuffLen - txBytes : numBytesToWrite; // count2 = MIN (txMaxBytes - txBytes, numBytesToWrite);
+                        bytesThisPass = (txMaxBuffLen - txBytes < numBytesToWrite) ? txMaxBuffLen - txBytes : numBytesToWrite; // bytesThisPass = MIN (txMaxBuffLen - txBytes, numBytesToWrite);
 
                         NumBytesAtEnd = txMaxBuffLen - txBuffIndex; 
-                        LengthToEnd = (NumBytesAtEnd >= count2) ? count2 : NumBytesAtEnd; // LengthToEnd = MIN (WriteLength, NumBytesAtEnd);
+                        LengthToEnd = (NumBytesAtEnd >= bytesThisPass) ? bytesThisPass : NumBytesAtEnd; // LengthToEnd = MIN (WriteLength, NumBytesAtEnd);
 
-                        int LengthToStart = count2 - LengthToEnd;
+                        int LengthToStart = bytesThisPass - LengthToEnd;
                         // Offset into the caller's array of the first byte not yet queued. It
-                        // moves forward by count2 on every pass.
+                        // moves forward by bytesThisPass on every pass.
                         int sourceOffset = count - numBytesToWrite;
 
                         Buffer.BlockCopy(data, sourceOffset, txBuffer, txBuffIndex, LengthToEnd);
                         Buffer.BlockCopy(data, sourceOffset + LengthToEnd, txBuffer, 0, LengthToStart);
 
-                        // count2 can be 0 if the buffer is still full. In that case nothing is
+                        // bytesThisPass can be 0 if the buffer is still full. In that case nothing is
                         // signalled and the loop waits on TXQueueEmpty again.
-                        if (count2 > 0 && txBytes == 0)
+                        if (bytesThisPass > 0 && txBytes == 0)
                             {
                             TXQueueEmpty.Reset();
                             TXDataAvailable.Set();
                             }
 
-                        txBytes += count2;
-                        txBuffIndex = (txBuffIndex + count2) % txMaxBuffLen;
-                        numBytesToWrite -= count2;
+                        txBytes += bytesThisPass;
+                        txBuffIndex = (txBuffIndex + bytesThisPass) % txMaxBuffLen;
+                        numBytesToWrite -= bytesThisPass;
                         }
                    
                     // Block until the tx buffer is [temporarily] empty or we get an abort request or
@@ -274,8 +274,8 @@ namespace ClearTerminal
             }
 
         /// <summary>
-        /// The thread that is responsible for keep the data in the xmtData buffer flowing to
-        /// the connection. This method wakes up when data is added to the xmtData buffer, writes it
+        /// The thread that is responsible for keep the data in the txBuffer flowing to
+        /// the connection. This method wakes up when data is added to the txBuffer, writes it
         /// to the connection, sleeps until the write has completed, and then goes through the loop
         /// again. This continues until the thread is aborted.
         /// </summary>
@@ -403,7 +403,7 @@ namespace ClearTerminal
         public event FatalErrorHandler OnFatalError;
         
         /// <summary>
-        /// Called by DataCaptureThread derived classes to indicate a fatal read error in the capture thread.
+        /// Called by derived classes to indicate a fatal read error in the capture thread.
         /// This method will call Disconnect() to terminate all capture threads and close the underlying driver.
         /// </summary>
         /// <param name="ex">The exception which has occurred</param>
@@ -459,15 +459,15 @@ namespace ClearTerminal
                     {
                     // Received bytes that do not fit in the free space are not buffered. Example:
                     // 64 KB buffer holding 65,000 bytes, 1,000 bytes arrive. Only 536 are stored.
-                    int count2 = (rxMaxBuffLen - rxBytes < count) ? rxMaxBuffLen - rxBytes : count; //count2 = MIN (rxMaxBytes - rxBytes, count);
+                    int bytesToStore = (rxMaxBuffLen - rxBytes < count) ? rxMaxBuffLen - rxBytes : count; //bytesToStore = MIN (rxMaxBuffLen - rxBytes, count);
 
-                    if (count2 > 0)
+                    if (bytesToStore > 0)
                         {
                         // Check if the received data has to wrap around the buffer
                         NumBytesAtEnd = rxMaxBuffLen - rxBuffIndex;
-                        LengthToEnd = (NumBytesAtEnd >= count2) ? count2 : NumBytesAtEnd; // LengthToEnd = MIN (count2, NumBytesAtEnd);
+                        LengthToEnd = (NumBytesAtEnd >= bytesToStore) ? bytesToStore : NumBytesAtEnd; // LengthToEnd = MIN (bytesToStore, NumBytesAtEnd);
 
-                        int LengthToStart = count2 - LengthToEnd;
+                        int LengthToStart = bytesToStore - LengthToEnd;
 
                         Buffer.BlockCopy(data, 0, rxBuffer, rxBuffIndex, LengthToEnd);
                         Buffer.BlockCopy(data, LengthToEnd, rxBuffer, 0, LengthToStart);
@@ -478,8 +478,8 @@ namespace ClearTerminal
                             RXDataAvailable.Set();
 
                         // Update the data length, current buffer index for the next write.
-                        rxBytes += count2;
-                        rxBuffIndex = (rxBuffIndex + count2) % rxMaxBuffLen;
+                        rxBytes += bytesToStore;
+                        rxBuffIndex = (rxBuffIndex + bytesToStore) % rxMaxBuffLen;
                         }
                     }
                 
@@ -537,9 +537,9 @@ namespace ClearTerminal
                         // A single call never copies across the end of the ring, so it can return
                         // fewer bytes than are buffered. Example: length 8, data in slots 6-7 and
                         // 0-2, 16-byte array. This call returns 2, and the next call returns 3.
-                        int count3 = (rxMaxBuffLen - startofdata);
-                        if (count3 < count)
-                            count = count3; // count = MIN (rxMaxBuffLen - startofdata,count);
+                        int bytesToEnd = (rxMaxBuffLen - startofdata);
+                        if (bytesToEnd < count)
+                            count = bytesToEnd; // count = MIN (rxMaxBuffLen - startofdata,count);
 
                         // Copy the data
                         Buffer.BlockCopy(rxBuffer, startofdata, data, 0, count);

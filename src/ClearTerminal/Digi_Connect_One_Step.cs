@@ -211,12 +211,12 @@ namespace ClearTerminal
         // returns the number of matching chars
         public int CompareData(byte[] data, int count)
         {
-            int howMuchFits = count < numBytes ? count : numBytes;
+            int compareCount = count < numBytes ? count : numBytes;
             int match = 0;
             int readIndex = writeIndex - numBytes;
             if (readIndex < 0)
                 readIndex += BUFFER_LENGTH;
-            for (int i = 0; i < howMuchFits; i++)
+            for (int i = 0; i < compareCount; i++)
             {
                 if (data[i] != buff[(readIndex + i) % BUFFER_LENGTH])
                 {
@@ -226,7 +226,7 @@ namespace ClearTerminal
             }
             numBytes -= match;
             // did we get a different echo or an error?
-            if (match != howMuchFits)
+            if (match != compareCount)
             {
                 numBytes = 0;
             }

@@ -18,7 +18,7 @@ namespace ClearTerminal
 		/// never built.
 		/// </summary>
 		public PelnotixSerialConnection(ISaveAndRestore storage): base()
-		{	// Restore settings from storageLocation
+		{	// Restore settings from storage
 			port.Port = storage.ReadString("Serial_Port");
 
             if (port.Port == null)
@@ -107,7 +107,7 @@ namespace ClearTerminal
 		{
 			// Open reports failure by returning false, not by throwing, so that is turned into an
 			// exception here.
-			if (false == port.Open())
+			if (!port.Open())
 				throw new Exception("Unable to open the COM port.");
 
 			Logger.sysLog.LogInfo(string.Format("Opened {0}.", port.Port));

@@ -217,20 +217,20 @@ namespace ClearTerminal
         // Creates the registry subkey if needed.
         protected RegistryKey ProductKey()
             {
-            RegistryKey currentUser;
+            RegistryKey softwareKey;
 
             try
                 {
                 // CreateSubKey opens an existing key or creates it. Read methods can therefore
                 // create empty company and product keys as a side effect.
-                currentUser = Registry.CurrentUser.CreateSubKey ("Software");
-                if (currentUser == null)
+                softwareKey = Registry.CurrentUser.CreateSubKey ("Software");
+                if (softwareKey == null)
                     return null;
 
-                RegistryKey companyKey = currentUser.CreateSubKey (CompanyRoot);
+                RegistryKey companyKey = softwareKey.CreateSubKey (CompanyRoot);
                 // Each parent key is closed as soon as its child is opened. Only the product key
                 // is returned, and the caller must dispose it.
-                currentUser.Close();
+                softwareKey.Close();
                 if (companyKey == null) return null;
 
                 RegistryKey productKey = companyKey.CreateSubKey (ProductRoot);
@@ -259,51 +259,51 @@ namespace ClearTerminal
             // actual currently-being-run executable, because it is going to 
             // launch it when a cts file is chosen.
             
-            RegistryKey cks = Registry.CurrentUser.CreateSubKey ("Software\\Classes\\.cts");
+            RegistryKey classKey = Registry.CurrentUser.CreateSubKey ("Software\\Classes\\.cts");
 
             // Everything is written under HKCU\Software\Classes, so no administrator rights are
             // needed. The association applies only to the current user.
-            if (cks == null)
+            if (classKey == null)
                 throw new Exception ("Unable to open the HKCU\\Software\\Classes\\.cts");
 
             // This causes .cts files to use the ClearTerminal_settings_file file type
-            cks.SetValue (null, "ClearTerminal_settings_file");
-            cks.Close ();
+            classKey.SetValue (null, "ClearTerminal_settings_file");
+            classKey.Close ();
             
             // This defines the ClearTerminal_settings_file type.
-            cks = Registry.CurrentUser.CreateSubKey ("Software\\Classes\\ClearTerminal_settings_file");
-            if (cks == null)
+            classKey = Registry.CurrentUser.CreateSubKey ("Software\\Classes\\ClearTerminal_settings_file");
+            if (classKey == null)
                 throw new Exception ("Unable to open the HKCU\\Software\\Classes\\ClearTerminal_settings_file");
 
             // The name of the file type...
-            cks.SetValue (null, "ClearTerminal settings");
+            classKey.SetValue (null, "ClearTerminal settings");
 
             // The icon to use for this file type...
-            RegistryKey iconKey = cks.CreateSubKey ("DefaultIcon");
+            RegistryKey iconKey = classKey.CreateSubKey ("DefaultIcon");
             if (iconKey == null)
-                { cks.Close (); throw new Exception ("Unable to create DefaultIcon subKey"); }
+                { classKey.Close (); throw new Exception ("Unable to create DefaultIcon subKey"); }
 
             // The executable itself supplies the icon.
             iconKey.SetValue (null, ClearTerminalPath);
             iconKey.Close ();
             
             // The open command...
-            RegistryKey shellKey = cks.CreateSubKey ("shell");
+            RegistryKey shellKey = classKey.CreateSubKey ("shell");
             if (shellKey == null)
-                { cks.Close (); throw new Exception ("Unable to create shell subKey"); }
+                { classKey.Close (); throw new Exception ("Unable to create shell subKey"); }
 
-            RegistryKey cksk = shellKey.CreateSubKey ("open\\command");
-            if (cksk == null)
-                { shellKey.Close (); cks.Close (); throw new Exception ("Unable to create the 'open' key."); }
+            RegistryKey commandKey = shellKey.CreateSubKey ("open\\command");
+            if (commandKey == null)
+                { shellKey.Close (); classKey.Close (); throw new Exception ("Unable to create the 'open' key."); }
              
             // The command to open the file must be the ClearTerminal
             // executable path, followed by a "%1", which will signal to
             // ClearTerminal which file it should open.
-            cksk.SetValue (null, "\"" + ClearTerminalPath + "\" \"%1\"");
+            commandKey.SetValue (null, "\"" + ClearTerminalPath + "\" \"%1\"");
 
-            cksk.Close ();
+            commandKey.Close ();
             shellKey.Close ();
-            cks.Close ();
+            classKey.Close ();
             }
         }
     }

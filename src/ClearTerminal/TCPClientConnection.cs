@@ -56,12 +56,12 @@ namespace ClearTerminal
             {
                 throw new Exception("You must specify the host name with \"host=\".");
             }
-            string Sport = paramList.GetParam("port");
-            if (Sport == "")
+            string portStr = paramList.GetParam("port");
+            if (portStr == "")
             {
                 throw new Exception("You must specify the port with \"port=\".");
             }
-            this.port = int.Parse(Sport);
+            this.port = int.Parse(portStr);
             if (port < 0 || port > 65535)
             {
                 throw new Exception("Invalid port.");

@@ -148,10 +148,9 @@ namespace ClearTerminal
 		
 		void FinishConstruction()
 		{
-			TimerCallback cb = new TimerCallback(OnFlushTimerExpired);
 			// The flush timer exists, but doesn't get started
 			//  until there's data to be sent
-			flushTimer = new System.Threading.Timer(cb, null, Timeout.Infinite, Timeout.Infinite);
+			flushTimer = new System.Threading.Timer(new TimerCallback(OnFlushTimerExpired), null, Timeout.Infinite, Timeout.Infinite);
 			
 			controlPanel = new UDPControlPanel(this);
 		}
@@ -205,20 +204,20 @@ namespace ClearTerminal
 				}
 				// Only the first BeginReceive passes an endpoint as state; re-armed receives pass
 				// null. EndReceive assigns this ref variable either way.
-				IPEndPoint localEndpoint = (IPEndPoint)result.AsyncState;
-				byte[] b = udpClient.EndReceive(result, ref localEndpoint);
+				IPEndPoint senderEndpoint = (IPEndPoint)result.AsyncState;
+				byte[] b = udpClient.EndReceive(result, ref senderEndpoint);
 				if (b == null) {
 					throw new Exception();
 				}
 				
 				if (debug) {
-					DisplayDebug(string.Format("\r\n[RX_UDP_PACKET, {0} bytes, from {1}]\r\n", b.Length, localEndpoint.ToString()));
+					DisplayDebug(string.Format("\r\n[RX_UDP_PACKET, {0} bytes, from {1}]\r\n", b.Length, senderEndpoint.ToString()));
 				}
 				
 				OnDataReceivedFromDriver(b, b.Length);
 				
 				if (debug) {
-					DisplayDebug(string.Format("\r\n[END_UDP_PACKET]\r\n"));
+					DisplayDebug("\r\n[END_UDP_PACKET]\r\n");
 				}
 				
 				// Receiving is re-armed only after the packet has been handed on, so packets are
