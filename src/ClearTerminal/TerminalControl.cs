@@ -1207,7 +1207,7 @@ namespace ClearTerminal
 		protected override void OnPaint(PaintEventArgs pe)
 		{
 			Graphics g = pe.Graphics;
-			int i, k, j;
+			int row, leftCol, topRow;
 			Point p = new Point();
 			
 			if (clearTypeEnabled)
@@ -1218,44 +1218,44 @@ namespace ClearTerminal
 			{
 				g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixel;
 			}
-			ClientPointToBuffer(pe.ClipRectangle.Left, pe.ClipRectangle.Top, out j, out k);
+			ClientPointToBuffer(pe.ClipRectangle.Left, pe.ClipRectangle.Top, out topRow, out leftCol);
 			int bottomRow;
 			int rightCol;
 			ClientPointToBuffer(pe.ClipRectangle.Right, pe.ClipRectangle.Bottom, out bottomRow, out rightCol);
 			
-			for (i = j; i <= bottomRow; i++)
+			for (row = topRow; row <= bottomRow; row++)
 			{
-				p.Y = fontHeight * i + AutoScrollPosition.Y;
-				// Maps the screen row into the ring buffer. k1 < numLines below skips slots that
+				p.Y = fontHeight * row + AutoScrollPosition.Y;
+				// Maps the screen row into the ring buffer. physRow < numLines below skips slots that
 				// were never filled.
-				int k1 = (i + lineOrigin) % maxBufferLines;
+				int physRow = (row + lineOrigin) % maxBufferLines;
 				
 				// find char/style pairs in the line.
-				if ((k1 < numLines) && (i < maxBufferLines) && (buff[k1] != null))
+				if ((physRow < numLines) && (row < maxBufferLines) && (buff[physRow] != null))
 				{
-					Style lineEndBackStyle = stylePalette[buff[k1].defaultStyle];
-					if (k < buff[k1].dataLength)
+					Style lineEndBackStyle = stylePalette[buff[physRow].defaultStyle];
+					if (leftCol < buff[physRow].dataLength)
 					{
 						int lastIndexToRetrieve;
 						// Stops at the clip rectangle or at the line end, whichever comes first.
 						// GetStringDataWithStyle refuses indexes at or beyond dataLength.
-						if (rightCol < (buff[k1].dataLength - 1))
+						if (rightCol < (buff[physRow].dataLength - 1))
 						{
 							lastIndexToRetrieve = rightCol;
 						}
 						else
 						{
-							lastIndexToRetrieve = buff[k1].dataLength - 1;
+							lastIndexToRetrieve = buff[physRow].dataLength - 1;
 						}
 						
 						int[] lineStyles;
 						string[] lineChars;
 						int numStringsToDraw;
 
-						numStringsToDraw = buff[k1].GetStringDataWithStyle(k, lastIndexToRetrieve, selection,
-															GetLineSelectionStatus(k1), out lineStyles, out lineChars);
+						numStringsToDraw = buff[physRow].GetStringDataWithStyle(leftCol, lastIndexToRetrieve, selection,
+															GetLineSelectionStatus(physRow), out lineStyles, out lineChars);
 
-						int charCounter = k;
+						int charCounter = leftCol;
 						for (int charsToDrawIndex = 0; charsToDrawIndex < numStringsToDraw; charsToDrawIndex++)
 						{
 
@@ -1273,7 +1273,7 @@ namespace ClearTerminal
 					// Fills the part of the row past the text with the line's default style.
 					// OnPaintBackground does nothing, so cells left unpainted would keep stale
 					// pixels.
-					p.X = fontWidth * buff[k1].dataLength  + AutoScrollPosition.X;
+					p.X = fontWidth * buff[physRow].dataLength  + AutoScrollPosition.X;
 					if (p.X < ClientSize.Width)
 					{
 						g.FillRectangle(lineEndBackStyle.BackBrush, p.X, p.Y, ClientSize.Width - p.X, fontHeight);
@@ -1287,10 +1287,10 @@ namespace ClearTerminal
 				}
 				
 				// Draw the cursor if it's in this row and we're in the visible portion.
-				if (Enabled && (k1 == cursorPhysY) && (k <= cursorPhysX) && (cursorPhysX <= rightCol) && (i < maxBufferLines))
+				if (Enabled && (physRow == cursorPhysY) && (leftCol <= cursorPhysX) && (cursorPhysX <= rightCol) && (row < maxBufferLines))
 				{
 					p.X = fontWidth * cursorPhysX + AutoScrollPosition.X;
-					DrawCursor(g, buff[k1].StyleAt(cursorPhysX), buff[k1].CharAt(cursorPhysX), p.X, p.Y);
+					DrawCursor(g, buff[physRow].StyleAt(cursorPhysX), buff[physRow].CharAt(cursorPhysX), p.X, p.Y);
 				}
 			}
 		}
