@@ -465,6 +465,13 @@ namespace ClearTerminal
 			base.OnGotFocus(e);
 		}
 
+		// Every typed character is the terminal's, so no plain letter is taken as a menu mnemonic;
+		// Alt+letter and the shortcut keys come as no typed character and still reach the menus.
+		protected override bool IsInputChar(char charCode)
+		{
+			return true;
+		}
+
 		
 		[Description("Minimum dimensions in rows and cols.")]
 		[Category("Values")]

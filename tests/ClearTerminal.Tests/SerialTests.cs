@@ -66,6 +66,13 @@ namespace ClearTerminal.Tests
                 // Keys typed in the terminal go out one at a time, as they are.
                 Type(main.Terminal, "x");
                 Assert.Equal("x", pty.Read(1));
+
+                // A letter that is also a menu's mnemonic takes a typed key's way in: the
+                // control's pre-processing must leave it to the terminal, not to the menus.
+                Message t = Message.Create(main.Terminal.Handle, 0x0102 /* WM_CHAR */, (IntPtr)'t', IntPtr.Zero);
+                Assert.NotEqual(PreProcessControlState.MessageProcessed, main.Terminal.PreProcessControlMessage(ref t));
+                Ui.Call(main.Terminal, "WndProc", t);
+                Assert.Equal("t", pty.Read(1));
             }
         }
 
